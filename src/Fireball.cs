@@ -1,0 +1,10 @@
+using UnityEngine;
+using DG.Tweening;
+
+/// <summary>
+/// A projectile with a flag for damage over time.
+/// </summary>
+public class Fireball : Projectile
+{
+    public bool inflictOvertimeDamage;
+}

@@ -1,0 +1,139 @@
+using DG.Tweening;
+using UnityEngine;
+
+/// <summary>
+/// Gains 15 max HP and 6 damage per rank; hits have a one in ten chance to reduce the target's
+/// damage by 3.
+/// </summary>
+public class Ogre : Monster, IExperience
+{
+    /// <summary>
+    /// Blocks new target checks for 0.7 s after a swing so the animation is not restarted
+    /// mid-attack.
+    /// </summary>
+    private bool attacking;
+
+    private void Start()
+    {
+        base.Start();
+    }
+
+    private void SetAttributes()
+    {
+        BaseMaxHp += 15;
+        BaseDamage += 6;
+    }
+
+    /// <summary>
+    /// Experience still accumulates at rank S, but no rank-up is tried.
+    /// </summary>
+    public void GainExperience(int amount)
+    {
+        this.experience += amount;
+
+        if (this.rank == Manager.Ranks.S)
+            return;
+
+        GetExperienceNeeded();
+
+        if (this.experience >= this.experienceNeeded)
+            RankUp();
+
+        Manager.instance.monstersManager.monsterInfo.UpdateInfo(this, false, true);
+    }
+
+    /// <summary>
+    /// Recurses so one large gain can climb several ranks; stops at S.
+    /// </summary>
+    private void RankUp()
+    {
+        if (this.rank == Manager.Ranks.S)
+            return;
+
+        base.RankUp();
+
+        this.rank += 1;
+        SetAttributes();
+
+        GetExperienceNeeded();
+
+        if (this.experience >= this.experienceNeeded)
+            RankUp();
+    }
+
+    private void Update()
+    {
+        if (state == States.Dead)
+            return;
+
+        base.Update();
+
+        if (goingToInitPos)
+            MoveToInitialPosition();
+
+        if (!attacking)
+            CheckDistanceToTarget();
+    }
+
+    private void CheckDistanceToTarget()
+    {
+        ChooseTarget();
+
+        if (currentTarget == null)
+            return;
+
+        RaycastHit hit;
+        // Hits on these layers stop the ray, so a nearer non-adventurer collider makes the monster
+        // chase instead of attack.
+        int layerMask = (1 << 16) | (1 << 12) | (1 << 11) | (1 << 9) | (1 << 8);
+
+        if (Physics.Raycast(transform.position, currentTarget.transform.position - transform.position, out hit, distanceToAttack, layerMask))
+        {
+            if (hit.collider.tag == "Adventurer")
+                Attack();
+            else
+                ChaseTarget(currentTarget);
+        }
+        else
+            ChaseTarget(currentTarget);
+    }
+
+    private void Attack()
+    {
+        base.Attack();
+
+        if (Time.time - lastAttack >= attackCooldown)
+        {
+            lastAttack = Time.time;
+            attacking = true;
+
+            if (animator)
+                animator.SetTrigger("Attack");
+
+            // Damage lands 0.1 s after the trigger and is skipped if the target has been lost by
+            // then.
+            DOVirtual.DelayedCall(0.1f, () =>
+            {
+                if (currentTarget != null)
+                {
+                    currentTarget.TakeDamage(this);
+                    ReduceDamage();
+                }
+            });
+
+            DOVirtual.DelayedCall(0.7f, () =>
+            {
+                attacking = false;
+            });
+        }
+    }
+
+    private void ReduceDamage()
+    {
+        // Range(0, 10) yields 0 to 9, so matching 5 is a 10% chance.
+        int chance = Random.Range(0, 10);
+
+        if (chance == 5 && currentTarget != null)
+            currentTarget.ReduceDamage(3);
+    }
+}
