@@ -48,7 +48,7 @@ public class AdventurerInfo : MonoBehaviour
             experience.fillAmount = (float)info.experience / (float)info.experienceNeeded;
             rank.text = info.rank.ToString();
 
-            if (info.MagicElement != Entity.MagicElements.None)
+            if (info.MagicElement != Manager.MagicElements.None)
             {
                 // The sprite array has no entry for None, so each element's index is shifted down
                 // by one.

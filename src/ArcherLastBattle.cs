@@ -12,7 +12,7 @@ public class ArcherLastBattle : Adventurer, IExperience
     {
         // Adds the bonus for every rank from 0 up to the current one, so rank 2 adds 0+1+2 times
         // the initial values.
-        for (int i = 0; i < rank + 1; i++)
+        for (int i = 0; i < (int)rank + 1; i++)
             SetAttributes(i);
         // Each archer draws its own reach of 15 to 19 units (integer Random.Range excludes the
         // upper bound), so volleys start at staggered distances.

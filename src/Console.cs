@@ -37,7 +37,7 @@ public class Console : MonoBehaviour
             }
         }
 
-        layout.UpdateLayout();
+        layout.UpdateLayout(true);
 
         return information;
     }

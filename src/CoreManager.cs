@@ -131,19 +131,19 @@ public class CoreManager : MonoBehaviour
                         if (tile.monsters.Count == 0)
                             return true;
                         else
-                            Manager.instance.console.NewInformation("You cannot do that, there are monsters placed here", actionAvailable: false);
+                            Manager.instance.console.NewInformation("You cannot do that, there are monsters placed here", essencial: false);
                     }
                     else
-                        Manager.instance.console.NewInformation("This path is already occupied", actionAvailable: false);
+                        Manager.instance.console.NewInformation("This path is already occupied", essencial: false);
                 }
                 else
-                    Manager.instance.console.NewInformation("The Core cannot be placed at the Dungeon entrance", actionAvailable: false);
+                    Manager.instance.console.NewInformation("The Core cannot be placed at the Dungeon entrance", essencial: false);
             }
             else
-                Manager.instance.console.NewInformation("There is no path to place the Core", actionAvailable: false);
+                Manager.instance.console.NewInformation("There is no path to place the Core", essencial: false);
         }
         else
-            Manager.instance.console.NewInformation("You can only place 1 Core", actionAvailable: false);
+            Manager.instance.console.NewInformation("You can only place 1 Core", essencial: false);
 
         return false;
     }

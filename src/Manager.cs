@@ -293,7 +293,7 @@ public class Manager : MonoBehaviour
         monstersManager.ResetMonsters();
         monstersManager.monsterInfo.ShowButtons(true);
         monstersManager.multipleMonstersInfo.ShowButtons(true);
-        trapsManager.trapInfo.ShowButtons(false);
+        trapsManager.trapInfo.ShowButtons(true);
         coreManager.core.DayFinished();
 
         for (int i = 0; i < pathsManager.dungeonEntrancesOpened.Count; i++)

@@ -129,7 +129,7 @@ public class PartyManager : MonoBehaviour
     {
         // A boss only comes when the path validates as complete.
         Manager.instance.pathsManager.ValidatePath(true);
-        if (Manager.instance.pathsManager.isValid != PathsManager.Validity.Complete) return;
+        if (Manager.instance.pathsManager.isValid != PathsManager.PathValidation.Valid) return;
 
         if (bossApproachingMessage != null)
             Destroy(bossApproachingMessage.gameObject);
@@ -208,7 +208,7 @@ public class PartyManager : MonoBehaviour
         }
 
         Manager.instance.pathsManager.ValidatePath(true);
-        if (Manager.instance.pathsManager.isValid != PathsManager.Validity.Complete) return;
+        if (Manager.instance.pathsManager.isValid != PathsManager.PathValidation.Valid) return;
 
         Manager.instance.StartDay();
 

@@ -1,0 +1,42 @@
+// The start: plays the engine host's part. It gives the engine the project's settings, registers a
+// builder for each scene, loads Menu, then runs frames and reads typed commands from standard input.
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        Setup(args.Length > 0 ? args[0] : null);
+        Engine.LoadScene("Menu");
+        Engine.Step();
+        var commands = new Commands(System.Console.Out);
+        string line;
+        while (!Engine.quitRequested && (line = System.Console.In.ReadLine()) != null)
+        {
+            commands.Run(line);
+        }
+        return 0;
+    }
+
+    // Layer table and data folder, then one builder per scene the scripts load.
+    public static void Setup(string dataFolder)
+    {
+        LayerMask.layers.Clear();
+        LayerMask.layers["Default"] = 0;
+        LayerMask.layers["Ignore Raycast"] = 2;
+        LayerMask.layers["Wall"] = 8;
+        LayerMask.layers["Monsters"] = 10;
+        LayerMask.layers["AdventurersCombat"] = 11;
+        LayerMask.layers["AdventurersFollow"] = 12;
+        LayerMask.layers["Leader"] = 16;
+        if (dataFolder != null) Application.persistentDataPath = System.IO.Path.GetFullPath(dataFolder);
+        Engine.sceneBuilders["Menu"] = MenuScene.Build;
+        Engine.sceneBuilders["Loading"] = LoadingScene.Build;
+        Engine.sceneBuilders["Intro"] = IntroScene.Build;
+        Engine.sceneBuilders["Game"] = GameScene.Build;
+        Engine.sceneBuilders["LastBattle"] = LastBattleScene.Build;
+        Engine.sceneBuilders["GoodEnding"] = EndingScenes.BuildGood;
+        Engine.sceneBuilders["BadEnding"] = EndingScenes.BuildBad;
+    }
+}

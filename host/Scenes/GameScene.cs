@@ -1,0 +1,2 @@
+// Placeholder until the GameScene builder is written.
+public static class GameScene { public static void Build() { } }

@@ -1,0 +1,7 @@
+/// <summary>
+/// Trap kind 0 ("spikes" in TrapsManager's dictionary). Its behaviour is Trap's; the prefab gives its
+/// values and sprites, and TrapsManager picks its placement sound by this type.
+/// </summary>
+public class SpikeTrap : Trap
+{
+}
