@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 
-public class Archbishop : Boss, IBoss {
+public class Archbishop : Boss, IBoss, IKillable {
     public AStarScriptBoss aStarScriptBoss;
     public GameObject halo;
     List<string> textsList = new List<string>(){
@@ -104,7 +104,8 @@ public class Archbishop : Boss, IBoss {
         }
     }
 
-    void Dead() {
+    public void Dead() {
+        base.Dead();
         Manager.instance.UnlockAchievement("achievement_03");
     }
 }

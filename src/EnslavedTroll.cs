@@ -6,7 +6,7 @@ using UnityEngine.AI;
 /// <summary>
 /// Boss that breaks its chains with a spit effect before entering.
 /// </summary>
-public class EnslavedTroll : Boss, IBoss {
+public class EnslavedTroll : Boss, IBoss, IKillable {
     public AStarScriptBoss aStarScriptBoss;
     public ParticleSystem spitParticle;
     List<string> textsList = new List<string>(){
@@ -113,7 +113,8 @@ public class EnslavedTroll : Boss, IBoss {
         }
     }
 
-    void Dead() {
+    public void Dead() {
+        base.Dead();
         Manager.instance.UnlockAchievement("achievement_02");
     }
 }

@@ -586,7 +586,7 @@ public class Entity : MonoBehaviour, IKillable
         // fifth recursive entry ends the chain, so there are four ticks in all. For owner damage
         // 25 each tick deals 3.
         overtimeCount += 1;
-        if (overtimeCount <= 5)
+        if (overtimeCount < 5)
         {
             overtimeTween = DOVirtual.DelayedCall(1f, () => {
                 // If the owner has been destroyed, the chain simply stops, and OvertimeDamage

@@ -69,8 +69,6 @@ public class Entrance : MonoBehaviour
                 entranceTile.CheckProperPath();
                 Manager.instance.pathsManager.PlacePath(entranceTile);
             }
-
-            Manager.instance.stats.CalculateThreatValue();
         }
 
         return true;

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Boss whose cutscene is only dialog; Powerup enters the dungeon at once.
 /// </summary>
-public class FakeHero : Boss, IBoss {
+public class FakeHero : Boss, IBoss, IKillable {
     public AStarScriptBoss aStarScriptBoss;
     List<string> textsList = new List<string>(){
         "Here it is! I have finally found this dungeon. It should be pretty weak because it was formed recently.",
@@ -88,7 +88,8 @@ public class FakeHero : Boss, IBoss {
         }
     }
 
-    void Dead() {
+    public void Dead() {
+        base.Dead();
         Manager.instance.UnlockAchievement("achievement_01");
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Boss that pulls a sword behind a white flash before entering.
 /// </summary>
-public class NewHero : Boss, IBoss {
+public class NewHero : Boss, IBoss, IKillable {
     public AStarScriptBoss aStarScriptBoss;
     public GameObject sword;
     public Sprite swordStuckSprite;
@@ -116,7 +116,8 @@ public class NewHero : Boss, IBoss {
         }
     }
 
-    void Dead() {
+    public void Dead() {
+        base.Dead();
         Manager.instance.UnlockAchievement("achievement_06");
     }
 }

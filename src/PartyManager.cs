@@ -130,6 +130,7 @@ public class PartyManager : MonoBehaviour
         // A boss only comes when the path validates as complete.
         Manager.instance.pathsManager.ValidatePath(true);
         if (Manager.instance.pathsManager.isValid != PathsManager.PathValidation.Valid) return;
+        spawnBoss = false;
 
         if (bossApproachingMessage != null)
             Destroy(bossApproachingMessage.gameObject);
@@ -202,7 +203,6 @@ public class PartyManager : MonoBehaviour
         // A pending boss replaces the regular parties for this spawn.
         if (spawnBoss)
         {
-            spawnBoss = false;
             CreateBoss();
             return;
         }

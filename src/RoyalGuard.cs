@@ -7,7 +7,7 @@ using static Entity;
 /// Boss that shows a dialogue, plays a transform animation, then enters the dungeon through its
 /// boss path script.
 /// </summary>
-public class RoyalGuard : Boss, IBoss
+public class RoyalGuard : Boss, IBoss, IKillable
 {
     public AStarScriptBoss aStarScriptBoss;
 
@@ -106,8 +106,9 @@ public class RoyalGuard : Boss, IBoss
         }
     }
 
-    private void Dead()
+    public void Dead()
     {
+        base.Dead();
         Manager.instance.UnlockAchievement("achievement_05");
     }
 }

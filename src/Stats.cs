@@ -348,7 +348,10 @@ public class Stats : MonoBehaviour
         if (dungeonRank == Manager.Ranks.S)
         {
             threatFill.fillAmount = 1;
-            Manager.instance.partyManager.PrepareNextParty(0);
+            if (!Manager.instance.saveManager.isLoading)
+            {
+                Manager.instance.partyManager.PrepareNextParty(0);
+            }
             return;
         }
 

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 /// Thief that turns invisible on a timer, steals all current gold on reaching the treasure and
 /// leaves through the dungeon exit.
 /// </summary>
-public class Thief : Adventurer, IExperience {
+public class Thief : Adventurer, IExperience, IKillable {
     public int currentGold;
     public int invisibilityTime = 3;
     public bool teleported;
@@ -141,7 +141,8 @@ public class Thief : Adventurer, IExperience {
         teleportTween.Kill();
     }
 
-    void Dead() {
+    public void Dead() {
+        base.Dead();
         Manager.instance.UnlockAchievement("achievement_10");
     }
 }

@@ -65,7 +65,8 @@ public class TutorialManager : MonoBehaviour {
         tasks[0].gameObject.SetActive(false);
 
         // Complete the tasks the player has completed
-        for (int i = 0; i < objectiveIndex; i++) {
+        int savedObjectives = objectiveIndex;
+        for (int i = 0; i < savedObjectives; i++) {
             // Replays saved progress, so objectiveIndex 3 completes objectives 0, 1 and 2.
             tasks[this.taskIndex].CompleteObjective(i);
         }

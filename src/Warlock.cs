@@ -8,7 +8,7 @@ using static Entity;
 /// Boss that enters the dungeon right after its dialogue, with no transform delay, and attacks with
 /// a spread of fireballs.
 /// </summary>
-public class Warlock : Boss, IBoss
+public class Warlock : Boss, IBoss, IKillable
 {
     public MageFireball fireballPrefab;
     private Tween attackTween;
@@ -110,8 +110,9 @@ public class Warlock : Boss, IBoss
         }
     }
 
-    private void Dead()
+    public void Dead()
     {
+        base.Dead();
         Manager.instance.UnlockAchievement("achievement_04");
     }
 }

@@ -248,6 +248,7 @@ namespace UnityEngine
             {
                 builder();
                 foreach (GameObject go in builtObjects.ToArray()) Placeholders.Fill(go);
+                Placeholders.keepNull.Clear();
             }
             finally
             {

@@ -12,6 +12,9 @@ namespace UnityEngine
     {
         private static readonly Dictionary<Type, List<FieldInfo>> fields = new Dictionary<Type, List<FieldInfo>>();
 
+        // Fields a scene leaves empty on purpose (component, field name).
+        internal static readonly HashSet<(Component, string)> keepNull = new HashSet<(Component, string)>();
+
         internal static void Fill(GameObject go)
         {
             if (go.destroyed) return;
@@ -19,7 +22,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in EngineFields(c.GetType()))
                 {
-                    if (f.GetValue(c) == null) f.SetValue(c, Blank(f.FieldType, go, f.Name));
+                    if (f.GetValue(c) == null && !keepNull.Contains((c, f.Name))) f.SetValue(c, Blank(f.FieldType, go, f.Name));
                 }
             }
         }
