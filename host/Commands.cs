@@ -175,7 +175,9 @@ public class Commands
     // Public values and texts of a component type or of an object's components.
     public void Show(string target)
     {
-        foreach (Component c in Targets(target).Take(Engine.Find(target) != null ? int.MaxValue : 1))
+        GameObject go = Engine.Find(target);
+        if (go != null) output.WriteLine(go.name + " active = " + go.activeInHierarchy);
+        foreach (Component c in Targets(target).Take(go != null ? int.MaxValue : 1))
         {
             if (c is Transform) continue;
             output.WriteLine(c.name + " <" + c.GetType().Name + ">");
@@ -183,7 +185,14 @@ public class Commands
             {
                 output.WriteLine("  " + f.Name + " = " + Describe(f.GetValue(c)));
             }
-            if (c is Text t) output.WriteLine("  text = " + t.text);
+            // The engine's own components show their public values (text, fill, volume, isOn...).
+            for (Type t = c.GetType(); t.Assembly == typeof(Object).Assembly && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (PropertyInfo p in t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    if (p.GetIndexParameters().Length == 0) output.WriteLine("  " + p.Name + " = " + Describe(p.GetValue(c)));
+                }
+            }
         }
     }
 

@@ -10,6 +10,7 @@ public static class Program
         Setup(args.Length > 0 ? args[0] : null);
         Engine.LoadScene("Menu");
         Engine.Step();
+        Engine.Step();
         var commands = new Commands(System.Console.Out);
         string line;
         while (!Engine.quitRequested && (line = System.Console.In.ReadLine()) != null)

@@ -103,7 +103,7 @@ public class IntroManager : MonoBehaviour
             .Join(storyTexts[2].rectTransform.DOAnchorPosX(0, 5))
             .Join(storyTexts[2].DOFade(1, 1))
             .Join(storyTexts[2].DOFade(0, 1).SetDelay(3))
-            .Insert(9, storyTexts[3].rectTransform.DOAnchorPosX(0, 5))
+            .Insert(3, storyTexts[3].rectTransform.DOAnchorPosX(0, 5))
             .Join(storyTexts[3].DOFade(1, 1))
             .Join(storyTexts[3].DOFade(0, 1).SetDelay(3));
 
@@ -118,7 +118,7 @@ public class IntroManager : MonoBehaviour
             .Join(storyTexts[4].rectTransform.DOAnchorPosX(0, 5))
             .Join(storyTexts[4].DOFade(1, 1))
             .Join(storyTexts[4].DOFade(0, 1).SetDelay(3))
-            .Insert(15, storyTexts[5].rectTransform.DOAnchorPosX(0, 5))
+            .Insert(3, storyTexts[5].rectTransform.DOAnchorPosX(0, 5))
             .Join(storyTexts[5].DOFade(1, 1))
             .Join(storyTexts[5].DOFade(0, 1).SetDelay(3))
             .AppendCallback(() =>

@@ -1,2 +1,180 @@
-// Placeholder until the LastBattleScene builder is written.
-public static class LastBattleScene { public static void Build() { } }
+// The LastBattle scene as the editor would have set it up. Manager.AttackKingdom carries the
+// Manager, the camera canvas, the SoundManager, the PartyManager and the player's monsters
+// (EndingSaveMonsters) into it; LastBattleManager lines the monsters up at x -15..-24 and sends
+// them at the outside wall. Three areas lie side by side along x, one camera pan (25.1) apart:
+// outside (the outside wall with its archers), the city (its defenders, then the city wall with
+// its archers) and the castle yard (its defenders); each later area starts inactive.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.AI;
+
+public static class LastBattleScene
+{
+    // The defenders are the Game's adventurer prefabs, which live on with the PartyManager
+    // (adventurersPrefabs: Swordsman 0, Archer 1, Assassin 2, Mage 3, Healer 4): index, x, z.
+    static readonly (int prefab, float x, float z)[] cityDefenders =
+    {
+        (0, 19f, -2f), (0, 19f, 2f), (2, 20f, 0f), (1, 23f, -3f), (3, 23f, 3f),
+    };
+    static readonly (int prefab, float x, float z)[] castleYardDefenders =
+    {
+        (0, 44f, -2f), (0, 44f, 2f), (2, 45f, 0f), (1, 48f, -3f), (3, 48f, 3f), (4, 49f, 0f),
+    };
+
+    // The walls (x, hp) and their archers: hp, damage, attack cooldown, arrow speed.
+    const float OutsideWallX = 9f, CityWallX = 34f;
+    const int OutsideWallHp = 300, CityWallHp = 450, ArchersPerWall = 4;
+    static readonly (int hp, int damage, float cooldown, int arrowSpeed) archer = (20, 4, 2.5f, 12);
+
+    // The dungeon master waits behind the monsters: hp, damage, attack cooldown, range, chase range, speed.
+    static readonly (int hp, int damage, float cooldown, float range, float chase, float speed) master = (600, 25, 1.0f, 0.6f, 4f, 2.0f);
+
+    static ArcherArrowLastBattle arrowPrefab;
+
+    public static void Build()
+    {
+        PartyManager partyManager = Manager.instance.partyManager;
+
+        Camera camera = global::Build.Add<Camera>("Main Camera");
+        camera.orthographicSize = 7;
+        camera.transform.position = new Vector3(0, 20, 0);
+        camera.transform.rotation = Quaternion.Euler(90, 0, 0);
+        CameraScriptLastBattle cameraScript = camera.gameObject.AddComponent<CameraScriptLastBattle>();
+        cameraScript.thisCamera = camera;
+
+        LastBattleManager battle = global::Build.Add<LastBattleManager>("LastBattleManager");
+        battle.mainCamera = cameraScript;
+        battle.soundManager = Manager.instance.soundManager;
+        GameObject canvas = global::Build.Object("Canvas");
+        canvas.AddComponent<Canvas>();
+        battle.bg = global::Build.Add<UnityEngine.UI.Image>("Background", canvas.transform);
+        battle.wallHealthBar = global::Build.Add<HealthBar>("WallHealthBar");
+        battle.wallHealthBar.healthBar = global::Build.Object("Fill", battle.wallHealthBar.transform).transform;
+
+        battle.outsideHolder = global::Build.Object("Outside");
+        battle.outsideWall = MakeWall("OutsideWall", Wall.Location.Outside, OutsideWallX, OutsideWallHp, battle);
+
+        battle.cityHolder = global::Build.Object("City");
+        battle.cityWall = MakeWall("CityWall", Wall.Location.City, CityWallX, CityWallHp, battle);
+        battle.cityAdventurersHolder = global::Build.Object("CityDefenders");
+        battle.cityAdventurers = Defenders("City", cityDefenders, battle.cityAdventurersHolder, partyManager);
+
+        battle.castleYardHolder = global::Build.Object("CastleYard");
+        global::Build.Add<SpriteRenderer>("Castle", battle.castleYardHolder.transform).transform.position = new Vector3(58f, 0, 0);
+        battle.castleYardAdventurersHolder = global::Build.Object("CastleYardDefenders");
+        battle.castleYardAdventurers = Defenders("CastleYard", castleYardDefenders, battle.castleYardAdventurersHolder, partyManager);
+        battle.wallHealthBar.target = battle.outsideWall;
+
+        battle.dungeonMaster = (DungeonMaster)Unit(typeof(DungeonMaster), "DungeonMaster", LayerMask.NameToLayer("Monsters"), "Monster", null);
+        HealthBar(battle.dungeonMaster);
+        Stats(battle.dungeonMaster, master.hp, master.damage, master.cooldown);
+        battle.dungeonMaster.distanceToAttack = master.range;
+        battle.dungeonMaster.distanceToChase = master.chase;
+        battle.dungeonMaster.agent = battle.dungeonMaster.gameObject.AddComponent<NavMeshAgent>();
+        battle.dungeonMaster.agent.speed = master.speed;
+        battle.dungeonMaster.transform.position = new Vector3(-24f, 0, 0);
+
+        foreach (GameObject later in new[] { battle.cityHolder, battle.cityAdventurersHolder, battle.castleYardHolder, battle.castleYardAdventurersHolder })
+        {
+            later.SetActive(false);
+        }
+    }
+
+    // A wall across the way (z -6..6) with a gate and two wall pieces whose sprites change when it
+    // falls, and its archers standing on top (y 3): above the wall's box, so their line of sight
+    // and arrows pass over it down to the monsters at its foot. Monsters hit it as an "Adventurer"
+    // on the Wall layer; its hp shows on the battle's wall health bar.
+    static Wall MakeWall(string name, Wall.Location location, float x, int hp, LastBattleManager battle)
+    {
+        Transform area = (location == Wall.Location.Outside ? battle.outsideHolder : battle.cityHolder).transform;
+        Wall wall = (Wall)Unit(typeof(Wall), name, LayerMask.NameToLayer("Wall"), "Adventurer", area);
+        ((BoxCollider)wall.mainCollider).size = new Vector3(1f, 1f, 12f);
+        wall.transform.position = new Vector3(x, 0, 0);
+        wall.location = location;
+        Stats(wall, hp, 0, 0f);
+        wall.healthBar = battle.wallHealthBar;
+        wall.gates = new List<GameObject> { global::Build.Object(name + "Gate", wall.transform) };
+        wall.walls = new List<SpriteRenderer>();
+        for (int i = 0; i < 2; i++)
+        {
+            SpriteRenderer piece = global::Build.Add<SpriteRenderer>(name + "Piece_" + (i + 1), wall.transform);
+            piece.transform.localPosition = new Vector3(0, 0, i == 0 ? -3.5f : 3.5f);
+            wall.walls.Add(piece);
+        }
+
+        wall.archers = new List<Adventurer>();
+        for (int i = 0; i < ArchersPerWall; i++)
+        {
+            var a = (ArcherLastBattle)Unit(typeof(ArcherLastBattle), name + "Archer_" + (i + 1), LayerMask.NameToLayer("AdventurersCombat"), "Adventurer", area);
+            ((BoxCollider)a.mainCollider).size = new Vector3(0.3f, 1f, 0.3f);
+            a.transform.position = new Vector3(x, 3f, -4.5f + 3f * i);
+            HealthBar(a);
+            Stats(a, archer.hp, archer.damage, archer.cooldown);
+            a.arrowPrefab = ArrowPrefab();
+            wall.archers.Add(a);
+        }
+        return wall;
+    }
+
+    // An arrow (an asset, so built once): a small trigger box flying by its own rigidbody, tagged as
+    // an adventurer's shot, which the monsters take damage from.
+    static ArcherArrowLastBattle ArrowPrefab()
+    {
+        if (arrowPrefab != null) return arrowPrefab;
+        arrowPrefab = global::Build.Prefab<ArcherArrowLastBattle>("ArcherArrowLastBattle");
+        arrowPrefab.gameObject.tag = "AdventurerAttackProjectile";
+        BoxCollider box = arrowPrefab.gameObject.AddComponent<BoxCollider>();
+        box.size = new Vector3(0.2f, 0.2f, 0.2f);
+        box.isTrigger = true;
+        arrowPrefab.mainCollider = box;
+        arrowPrefab.rgbd = arrowPrefab.gameObject.AddComponent<Rigidbody>();
+        arrowPrefab.speed = archer.arrowSpeed;
+        return arrowPrefab;
+    }
+
+    // The area's defenders, copies of the adventurer prefabs, already fighting (their Update only
+    // attacks in Combat; no party of theirs sets it here).
+    static List<Adventurer> Defenders(string area, (int prefab, float x, float z)[] places, GameObject holder, PartyManager partyManager)
+    {
+        var list = new List<Adventurer>();
+        for (int i = 0; i < places.Length; i++)
+        {
+            Adventurer prefab = partyManager.adventurersPrefabs[places[i].prefab];
+            Adventurer a = Object.Instantiate(prefab, new Vector3(places[i].x, 0, places[i].z), Quaternion.identity, holder.transform);
+            a.name = area + "_" + prefab.name + "_" + (i + 1);
+            a.SetState(Entity.States.Combat);
+            list.Add(a);
+        }
+        return list;
+    }
+
+    // An entity of the scene: its box (body and click area) and a sprite with its animator.
+    static Entity Unit(System.Type type, string name, int layer, string tag, Transform parent)
+    {
+        Entity e = (Entity)global::Build.Object(name, parent).AddComponent(type);
+        e.gameObject.layer = layer;
+        e.gameObject.tag = tag;
+        e.typeName = name;
+        e.mainCollider = e.clickArea = e.gameObject.AddComponent<BoxCollider>();
+        e.spriteRenderer = global::Build.Add<SpriteRenderer>("Sprite", e.transform);
+        e.animator = e.spriteRenderer.gameObject.AddComponent<Animator>();
+        return e;
+    }
+
+    static void HealthBar(Entity e)
+    {
+        e.healthBar = global::Build.Add<HealthBar>("HealthBar", e.transform);
+        e.healthBar.target = e;
+        e.healthBar.healthBar = global::Build.Object("Fill", e.healthBar.transform).transform;
+    }
+
+    static void Stats(Entity e, int hp, int damage, float cooldown)
+    {
+        e.initialHp = hp;
+        e.initialDamage = damage;
+        e.initialAttackCooldown = cooldown;
+        e.BaseMaxHp = hp;
+        e.BaseDamage = damage;
+        e.BaseAttackCooldown = cooldown;
+    }
+}
