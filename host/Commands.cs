@@ -51,7 +51,7 @@ public class Commands
         Engine.Step();
         foreach (MonoBehaviour b in Engine.behaviours.ToArray())
         {
-            if (b is ConsoleInformation info && !info.destroyed && printed.Add(info)) output.WriteLine("[console] " + info.informationText.text);
+            if (b is ConsoleInformation info && !info.destroyed && !Engine.IsPrefab(info.gameObject) && printed.Add(info)) output.WriteLine("[console] " + info.informationText.text);
         }
         printed.RemoveWhere(i => i.destroyed);
     }
@@ -134,7 +134,12 @@ public class Commands
     // on its pointer-click handlers.
     public void Click(GameObject go)
     {
-        PointAt(go);
+        if (go != null)
+        {
+            // The pointer reaches the object a frame before the press, as a hand would.
+            PointAt(go);
+            Frame();
+        }
         Input.Press(0);
         if (go != null) Engine.QueueMouse(go, "OnMouseDown");
         Frame();
@@ -155,6 +160,7 @@ public class Commands
     public void Drag(GameObject[] path)
     {
         PointAt(path[0]);
+        Frame();
         Input.Press(0);
         Engine.QueueMouse(path[0], "OnMouseEnter");
         Engine.QueueMouse(path[0], "OnMouseDown");

@@ -661,8 +661,9 @@ public static class GameScene
             Node(name + "_Hp", 2, 10, rank, Prefab(name).IncreaseHpByResearch);
             Node(name + "_AttackSpeed", 3, 10, rank, Prefab(name).IncreaseAttackSpeedByResearch);
         }
-        Node("Core_Damage", 2, 5, Ranks.F, m.coreManager.corePrefab.IncreaseDamageByResearch);
-        Node("Core_Hp", 2, 50, Ranks.F, m.coreManager.corePrefab.IncreaseHpByResearch);
+        // The editor's events call by name on the target, so the core's own versions answer.
+        Node("Core_Damage", 2, 5, Ranks.F, info => Engine.Send(m.coreManager.corePrefab, "IncreaseDamageByResearch", info));
+        Node("Core_Hp", 2, 50, Ranks.F, info => Engine.Send(m.coreManager.corePrefab, "IncreaseHpByResearch", info));
         // Buff buildings in BuildingsManager's dictionary order: blacksmith, armory, alchemist.
         string[] buffBuildings = { "Blacksmith", "Armory", "Alchemist" };
         for (int i = 0; i < buffBuildings.Length; i++)

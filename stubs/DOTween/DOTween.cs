@@ -118,7 +118,7 @@ namespace DG.Tweening
 
         private static void Report(Exception e)
         {
-            Console.WriteLine("DOTween: a tween was killed because its update or callback threw: " + e);
+            UnityEngine.Engine.Report(e);
         }
     }
 

@@ -109,7 +109,7 @@ namespace UnityEngine
             dstRoot.name = srcRoot.name + "(Clone)";
             foreach (var pair in map)
             {
-                if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map);
+                if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
             }
             return (T)map[original];
         }

@@ -25,9 +25,11 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 s = transform.lossyScale;
-                Vector3 size = LocalSize;
-                size = new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), Math.Abs(size.z * s.z));
+                // The box turned with its object, then the axis-aligned box around it.
+                Vector3 s = transform.lossyScale, local = LocalSize;
+                Quaternion r = transform.rotation;
+                Vector3 x = r * new Vector3(local.x * s.x, 0, 0), y = r * new Vector3(0, local.y * s.y, 0), z = r * new Vector3(0, 0, local.z * s.z);
+                var size = new Vector3(Math.Abs(x.x) + Math.Abs(y.x) + Math.Abs(z.x), Math.Abs(x.y) + Math.Abs(y.y) + Math.Abs(z.y), Math.Abs(x.z) + Math.Abs(y.z) + Math.Abs(z.z));
                 return new Bounds(transform.TransformPoint(LocalCenter), size);
             }
         }

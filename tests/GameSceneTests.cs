@@ -1,0 +1,79 @@
+// The Game scene through its builder: a new game starts and idles, console messages (job 37),
+// camera pan and zoom (job 38).
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GameSceneTests
+{
+    static Scene NewGame()
+    {
+        var s = new Scene();
+        SceneManagerStatic.newGame = true;
+        s.Load("Game");
+        return s;
+    }
+
+    [Fact]
+    public void NewGameStartsAndIdles()
+    {
+        using Scene s = NewGame();
+        s.Wait(30);
+        s.NoExceptions();
+        Manager m = s.Get<Manager>();
+        Assert.False(m.saveManager.isLoading);
+        Assert.False(m.saveManager.canvasGroup.gameObject.activeSelf);
+        Assert.True(m.objetive.gameObject.activeSelf);
+        Assert.True(m.editor.buttons.gameObject.activeSelf);
+        Assert.True(m.soundManager.musicSource.isPlaying);
+        Assert.Equal(PathsManager.PathValidation.Invalid, m.pathsManager.isValid);
+        Assert.Equal(4, m.tiles.Single(t => t.name == "Tile_r04_c12").index_row);
+    }
+
+    [Fact]
+    public void ConsoleKeepsEightMessagesAndPlainOnesFade()
+    {
+        using Scene s = NewGame();
+        s.Wait(2);
+        // The new dungeon has no core: "Invalid path to Core" is shown as an essential message.
+        Console console = s.Get<Console>();
+        ConsoleInformation core = Assert.Single(console.informations);
+        Assert.True(core.essencial);
+        for (int i = 0; i < 9; i++) console.NewInformation("Not enough Essence");
+        s.Wait(1);
+        Assert.Contains("[console] Not enough Essence", s.Output.ToString());
+        Assert.Equal(8, console.informations.Count);
+        Assert.Contains(core, console.informations);
+        s.Wait(11);
+        Assert.Equal(new[] { core }, console.informations);
+        s.NoExceptions();
+    }
+
+    [Fact]
+    public void CameraPansWithinTheMapAndZooms()
+    {
+        using Scene s = NewGame();
+        s.Wait(1);
+        CameraScript cam = s.Get<CameraScript>();
+        float size = cam.thisCamera.orthographicSize, x = cam.transform.position.x;
+        try
+        {
+            Input.held.Add(KeyCode.LeftArrow);
+            s.Wait(0.1f);
+            Assert.True(cam.transform.position.x < x);
+            s.Wait(5);
+        }
+        finally
+        {
+            Input.held.Clear();
+        }
+        // Held far past the edge: the view's left side stops at the map's (40 wide, centred).
+        float halfWidth = cam.thisCamera.orthographicSize * Screen.width / Screen.height;
+        Assert.Equal(halfWidth - 20, cam.transform.position.x, 3);
+
+        Input.nextScroll = new Vector2(0, 4);
+        s.Wait(0.5f);
+        Assert.Equal(size - 1, cam.thisCamera.orthographicSize, 3);
+        s.NoExceptions();
+    }
+}
