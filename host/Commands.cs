@@ -16,6 +16,7 @@ public class Commands
 {
     private readonly TextWriter output;
     private readonly HashSet<ConsoleInformation> printed = new HashSet<ConsoleInformation>();
+    private readonly Dictionary<GameObject, int> clicks = new Dictionary<GameObject, int>();
 
     public Commands(TextWriter output)
     {
@@ -124,10 +125,22 @@ public class Commands
         return Engine.Find(name) ?? throw new ArgumentException("no object " + name);
     }
 
+    // Successive clicks on one object land on different spots of its box (centre, then the
+    // quarters), as a hand would.
     private void PointAt(GameObject go)
     {
         Camera cam = Camera.Main;
-        if (go != null && cam != null) Input.mousePosition = cam.WorldToScreenPoint(go.transform.position);
+        if (go == null || cam == null) return;
+        Vector3 spot = go.transform.position;
+        Collider box = go.GetComponent<Collider>();
+        clicks.TryGetValue(go, out int n);
+        clicks[go] = n + 1;
+        if (box != null && n % 5 > 0)
+        {
+            Vector3 size = box.bounds.size;
+            spot = spot + new Vector3((n % 5 < 3 ? -0.25f : 0.25f) * size.x, 0, (n % 2 == 0 ? -0.25f : 0.25f) * size.z);
+        }
+        Input.mousePosition = cam.WorldToScreenPoint(spot);
     }
 
     // Mouse down then up on the object: its OnMouseDown/OnMouseUp/OnMouseUpAsButton, and a click

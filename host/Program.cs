@@ -20,7 +20,15 @@ public static class Program
         return 0;
     }
 
-    // Layer table and data folder, then one builder per scene the scripts load.
+    public const int MonsterShots = 13, AdventurerShots = 14;
+
+    static void IgnorePair(int a, int b)
+    {
+        Physics.ignoredLayers.Add((a, b));
+        Physics.ignoredLayers.Add((b, a));
+    }
+
+    // Layer table, collision matrix and data folder, then one builder per scene the scripts load.
     public static void Setup(string dataFolder)
     {
         LayerMask.layers.Clear();
@@ -31,6 +39,14 @@ public static class Program
         LayerMask.layers["AdventurersCombat"] = 11;
         LayerMask.layers["AdventurersFollow"] = 12;
         LayerMask.layers["Leader"] = 16;
+        // Shots fly on layers of their own: monsters' and the core's touch only adventurers,
+        // adventurers' only monsters and the core (layer 17).
+        Physics.ignoredLayers.Clear();
+        for (int layer = 0; layer < 32; layer++)
+        {
+            if (layer != 11 && layer != 12 && layer != 16) IgnorePair(MonsterShots, layer);
+            if (layer != 10 && layer != 17) IgnorePair(AdventurerShots, layer);
+        }
         if (dataFolder != null) Application.persistentDataPath = System.IO.Path.GetFullPath(dataFolder);
         Engine.sceneBuilders["Menu"] = MenuScene.Build;
         Engine.sceneBuilders["Loading"] = LoadingScene.Build;

@@ -1,11 +1,92 @@
 // Jobs 34 (the last battle) and 35 (the endings), through the host's scene builders.
+using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class EndingTests
 {
+    // A new game with a path and two monsters on it (the no-monster refusal first), then
+    // Manager.AttackKingdom: the LastBattle scene with the kept monsters.
+    static Scene LastBattle()
+    {
+        var s = new Scene();
+        SceneManagerStatic.newGame = true;
+        s.Load("Game");
+        s.Wait(2);
+        s.Run("call Manager AttackKingdom");
+        Assert.Contains("[console] There are no monsters in the Dungeon", s.Output.ToString());
+        Assert.Equal("Game", s.ActiveScene);
+        s.Run("call Editor OpenEditor", "call Editor ChangeEditChoice 1", "drag Tile_r04_c10 Tile_r04_c11 Tile_r04_c12",
+            "call Editor ChangeEditChoice 3", "call MonstersManager CreateMonster goblin", "click Tile_r04_c10",
+            "call MonstersManager CreateMonster imp", "click Tile_r04_c11", "call Editor CloseEditor", "call Manager AttackKingdom");
+        Assert.Equal("LastBattle", s.ActiveScene);
+        s.Wait(0.1f);
+        return s;
+    }
+
+    static void WaitFor(Scene s, Func<bool> done, float seconds = 120)
+    {
+        for (float t = 0; t < seconds && !done(); t += 0.5f) s.Wait(0.5f);
+        Assert.True(done());
+    }
+
+    // The defenders that stand now (walls' archers included) fall at the first hit and do no harm.
+    static void Weaken(Scene s)
+    {
+        foreach (Adventurer a in s.All<Adventurer>())
+        {
+            a.currentHp = 1;
+            a.currentDamage = 0;
+        }
+    }
+
+    // Job 34: the monsters break the outside wall into the city, beat its defenders, break the
+    // city wall into the castle yard, beat its defenders: the good ending, without the objects
+    // kept for the battle.
+    [Fact]
+    public void LastBattleWonLeadsToTheGoodEnding()
+    {
+        using Scene s = LastBattle();
+        LastBattleManager battle = s.Get<LastBattleManager>();
+        Monster[] monsters = s.All<Monster>().Where(m => !(m is DungeonMaster)).ToArray();
+        Assert.Equal(new[] { "Goblin", "Imp" }, monsters.Select(m => m.typeName));
+        Assert.All(monsters, m => Assert.True(m.gameObject.activeInHierarchy && m.currentTarget == battle.outsideWall));
+        Weaken(s);
+        WaitFor(s, () => battle.index == 1);
+        Assert.Equal(Entity.States.Dead, battle.outsideWall.state);
+        s.Wait(0.1f);
+        Weaken(s);
+        WaitFor(s, () => monsters.Any(m => m.currentTarget == battle.cityWall));
+        Assert.All(battle.cityAdventurers, a => Assert.True(a.state == Entity.States.Dead));
+        WaitFor(s, () => battle.index == 2);
+        s.Wait(0.1f);
+        Weaken(s);
+        WaitFor(s, () => s.ActiveScene == "GoodEnding");
+        Assert.Null(s.Get<Manager>());
+        Assert.Null(s.Get<SoundManager>());
+        Assert.Null(s.Get<PartyManager>());
+        Assert.Null(s.Get<EndingSaveMonsters>());
+        Assert.Null(s.Get<Monster>());
+        s.NoExceptions();
+    }
+
+    // Job 34: the dungeon master falls: the bad ending, without the objects kept for the battle.
+    [Fact]
+    public void DungeonMasterFallenLeadsToTheBadEnding()
+    {
+        using Scene s = LastBattle();
+        LastBattleManager battle = s.Get<LastBattleManager>();
+        battle.outsideWall.currentHp = 1;
+        battle.dungeonMaster.currentHp = 1;
+        WaitFor(s, () => s.ActiveScene == "BadEnding");
+        Assert.Equal(Entity.States.Dead, battle.dungeonMaster.state);
+        Assert.Null(s.Get<Manager>());
+        Assert.Null(s.Get<EndingSaveMonsters>());
+        Assert.Null(s.Get<Monster>());
+        s.NoExceptions();
+    }
+
     // Job 35: the good ending's dialog advances on clicks, StartStory skips to the story, and the
     // story's end loads Menu; the bad ending plays by itself into Menu, its lines by phrase name.
     [Fact]

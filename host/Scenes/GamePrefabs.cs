@@ -8,17 +8,19 @@ using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
 using P = MonstersManager.MonsterPassive;
+using Hero = (System.Type type, int hp, int damage, float cooldown, float range, float coreRange, float speed);
 
 public static class GamePrefabs
 {
     // Layers the scripts' masks imply: monsters hit 8|9|11|12|16 (adventurers), adventurers hit
     // 8|9|10|17. The core, the one target adventurers attack that is not a monster, is on 17, the
-    // layer only their masks include. Traps, buildings, the chest, paths and shots stay on Default.
+    // layer only their masks include. Traps, buildings, the chest and paths stay on Default; shots fly
+    // on the host's shot layers (Program.MonsterShots, AdventurerShots).
     const int MonstersLayer = 10, FollowLayer = 12, CoreLayer = 17;
 
     // Monsters in MonstersManager.monstersDictionary order (ids index monstersPrefabs).
     // type, passive (family), essence, souls, hp, damage, attack cooldown, attack range, chase range, speed
-    static readonly (Type type, MonstersManager.MonsterPassive passive, int essence, int souls, int hp, int damage, float cooldown, float range, float chase, float speed)[] monsters =
+    static readonly (Type type, P passive, int essence, int souls, int hp, int damage, float cooldown, float range, float chase, float speed)[] monsters =
     {
         (typeof(Goblin),          P.Goblin,        10,    0,   30,    4, 1.0f, 0.5f,   3f, 2.0f),
         (typeof(Imp),             P.Imp,           15,    0,   20,    5, 1.5f, 2.5f,   4f, 2.0f),
@@ -55,7 +57,7 @@ public static class GamePrefabs
     // Mage (3) joins on day 10 and the Healer (4) on day 20. Then the thief, then the bosses by rank
     // F..A (bossesPrefabs[(int)dungeonRank]; their achievements 01..06 follow the same order).
     // type, hp, damage, attack cooldown, attack range, range to the core, speed
-    static readonly (Type type, int hp, int damage, float cooldown, float range, float coreRange, float speed)[] adventurers =
+    static readonly Hero[] adventurers =
     {
         (typeof(Swordsman),      40,  6, 1.2f, 0.5f, 0.6f, 1.5f),
         (typeof(Archer),         25,  5, 1.5f, 3.0f, 3.0f, 1.5f),
@@ -63,9 +65,8 @@ public static class GamePrefabs
         (typeof(Mage),           22,  9, 2.0f, 3.0f, 3.0f, 1.4f),
         (typeof(Healer),         25,  3, 1.5f, 3.0f, 3.0f, 1.4f),
     };
-    static readonly (Type type, int hp, int damage, float cooldown, float range, float coreRange, float speed) thief =
-        (typeof(Thief),          20,  0, 1.0f, 0f,   0f,   2.0f);
-    static readonly (Type type, int hp, int damage, float cooldown, float range, float coreRange, float speed)[] bosses =
+    static readonly Hero thief = (typeof(Thief), 20, 0, 1.0f, 0f, 0f, 2.0f);
+    static readonly Hero[] bosses =
     {
         (typeof(FakeHero),      300, 15, 1.2f, 0.6f, 0.8f, 1.5f),
         (typeof(EnslavedTroll), 600, 25, 1.8f, 0.7f, 0.9f, 1.3f),
@@ -118,7 +119,14 @@ public static class GamePrefabs
     // sprite per dungeon rank F..S (Path.UpdateSprite).
     static readonly string[] paths = { "PathEnd", "PathStraight", "PathCorner", "PathT", "PathCross" };
 
-    static readonly Vector3 unitSize = new Vector3(0.4f, 1f, 0.4f), bossSize = new Vector3(0.6f, 1f, 0.6f);
+    // Box sizes are local. Monsters are instantiated upright (Quaternion.identity); everything else
+    // turned 90 degrees about x, lying on the ground, so its local y is the world's z.
+    static readonly Vector3 monsterBox = new Vector3(0.4f, 1f, 0.4f), heroBox = Lying(0.4f), bossBox = Lying(0.6f);
+
+    static Vector3 Lying(float width, float height = 1f)
+    {
+        return new Vector3(width, width, height);
+    }
 
     class Set
     {
@@ -166,8 +174,9 @@ public static class GamePrefabs
         foreach (var row in shots)
         {
             Projectile p = (Projectile)Build.Prefab(row.name).AddComponent(row.type);
-            bool monsters = row.type == typeof(Fireball) || row.type == typeof(CoreAttack);
-            p.gameObject.tag = monsters ? "MonsterAttackProjectile" : "AdventurerAttackProjectile";
+            bool monsterShot = row.type == typeof(Fireball) || row.type == typeof(CoreAttack);
+            p.gameObject.tag = monsterShot ? "MonsterAttackProjectile" : "AdventurerAttackProjectile";
+            p.gameObject.layer = monsterShot ? Program.MonsterShots : Program.AdventurerShots;
             p.mainCollider = Box(p.gameObject, new Vector3(0.2f, 0.2f, 0.2f), true);
             p.rgbd = p.gameObject.AddComponent<Rigidbody>();
             p.speed = row.speed;
@@ -179,7 +188,7 @@ public static class GamePrefabs
 
         foreach (var row in monsters)
         {
-            Monster m = (Monster)Unit(row.type, MonstersLayer, "Monster", unitSize, row.speed);
+            Monster m = (Monster)Unit(row.type, MonstersLayer, "Monster", monsterBox, row.speed);
             m.monsterPassive = row.passive;
             m.essenceCost = row.essence;
             m.soulsCost = row.souls;
@@ -198,7 +207,7 @@ public static class GamePrefabs
         s.thief.gameObject.AddComponent<AStarScriptThief>().thief = s.thief;
         foreach (var row in bosses)
         {
-            Boss b = (Boss)MakeAdventurer(row, bossSize);
+            Boss b = (Boss)MakeAdventurer(row, bossBox);
             var path = b.gameObject.AddComponent<AStarScriptBoss>();
             path.boss = b;
             path.partyLeader = b;
@@ -217,31 +226,31 @@ public static class GamePrefabs
         ((Mage)s.adventurers[3]).fireballPrefab = (MageFireball)shot["MageFireball"];
         ((Healer)s.adventurers[4]).potionPrefab = (HealerPotion)shot["HealerPotion"];
 
-        s.core = (Core)Unit(typeof(Core), CoreLayer, "Monster", new Vector3(1.5f, 1f, 1.5f), 0f);
+        s.core = (Core)Unit(typeof(Core), CoreLayer, "Monster", Lying(1.5f), 0f);
         Stats(s.core, core.hp, core.damage, core.cooldown, core.range, 0f);
         s.core.coreAttack = (CoreAttack)shot["CoreAttack"];
         s.core.coreSprites = Sprites("Core", 4);
         s.core.liquid = Build.Add<Animator>("Liquid", s.core.transform);
-        s.chest = (TreasureChest)Unit(typeof(TreasureChest), 0, "Untagged", new Vector3(1.2f, 1f, 1.2f), 0f);
+        s.chest = (TreasureChest)Unit(typeof(TreasureChest), 0, "Untagged", Lying(1.2f), 0f);
         s.chest.typeName = "Treasure";
 
         foreach (var row in traps)
         {
-            Trap t = (Trap)Unit(row.type, 0, "Untagged", new Vector3(2.5f, 1f, 2.5f), 0f);
+            Trap t = (Trap)Unit(row.type, 0, "Untagged", Lying(2.5f), 0f);
             t.mainCollider.isTrigger = true;
             t.essenceCost = row.essence;
             t.initChanceToActivate = t.chanceToActivate = row.chance;
-            Stats(t, 1, row.damage, 0f, 0f, 0f);
+            Stats(t, 0, row.damage, 0f, 0f, 0f);
             GameObject attack = Build.Object("Attack", t.transform);
             attack.tag = "TrapAttack";
-            t.attackCollider = Box(attack, new Vector3(2.5f, 1f, 2.5f), true);
+            t.attackCollider = Box(attack, Lying(2.5f), true);
             t.attackCollider.enabled = false;
             s.traps.Add(t);
         }
 
         foreach (var row in buildings)
         {
-            Building b = (Building)Unit(row.type, 0, "Untagged", new Vector3(2.5f, 1f, 2.5f), 0f);
+            Building b = (Building)Unit(row.type, 0, "Untagged", Lying(2.5f), 0f);
             b.buffType = row.buff;
             b.initBuffAmount = b.buffAmount = row.amount;
             b.essenceCost = row.essence;
@@ -264,7 +273,7 @@ public static class GamePrefabs
         {
             Path p = Build.Prefab<Path>(name);
             p.gameObject.tag = "Path";
-            Box(p.gameObject, new Vector3(3.75f, 0.1f, 3.75f), false);
+            Box(p.gameObject, Lying(3.75f, 0.1f), false);
             p.spriteRenderer = Build.Add<SpriteRenderer>("Sprite", p.transform);
             p.spritesList = Sprites(name, Enum.GetValues(typeof(Manager.Ranks)).Length);
             s.paths.Add(p);
@@ -272,7 +281,7 @@ public static class GamePrefabs
 
         s.explosion = Build.Prefab<Explosion>("Explosion");
         s.explosion.gameObject.tag = "AreaDamage";
-        s.explosion.explosionCollider = Box(s.explosion.gameObject, new Vector3(2.5f, 1f, 2.5f), true);
+        s.explosion.explosionCollider = Box(s.explosion.gameObject, Lying(2.5f), true);
         s.explosion.explosionCollider.enabled = false;
 
         s.damageNumber = Build.Prefab<DamageNumber>("DamageNumber");
@@ -294,9 +303,9 @@ public static class GamePrefabs
         return s;
     }
 
-    static Adventurer MakeAdventurer((Type type, int hp, int damage, float cooldown, float range, float coreRange, float speed) row, Vector3? size = null)
+    static Adventurer MakeAdventurer(Hero row, Vector3? size = null)
     {
-        Adventurer a = (Adventurer)Unit(row.type, FollowLayer, "Adventurer", size ?? unitSize, row.speed);
+        Adventurer a = (Adventurer)Unit(row.type, FollowLayer, "Adventurer", size ?? heroBox, row.speed);
         Stats(a, row.hp, row.damage, row.cooldown, row.range, row.coreRange);
         return a;
     }
@@ -327,9 +336,9 @@ public static class GamePrefabs
             e.agent = e.gameObject.AddComponent<NavMeshAgent>();
             e.agent.speed = speed;
         }
-        // rgbd (the critical-hit knockback) is left to the blank placeholder: the stand-in's
-        // Rigidbody keeps its velocity for ever (no drag), so a body on the root would slide the
-        // unit off the map after one knockback.
+        // The body takes the critical-hit knockback; its drag stops the slide.
+        e.rgbd = e.gameObject.AddComponent<Rigidbody>();
+        e.rgbd.drag = 10;
         return e;
     }
 

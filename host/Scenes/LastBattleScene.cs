@@ -23,8 +23,8 @@ public static class LastBattleScene
 
     // The walls (x, hp) and their archers: hp, damage, attack cooldown, arrow speed.
     const float OutsideWallX = 9f, CityWallX = 34f;
-    const int OutsideWallHp = 300, CityWallHp = 450, ArchersPerWall = 4;
-    static readonly (int hp, int damage, float cooldown, int arrowSpeed) archer = (20, 4, 2.5f, 12);
+    const int OutsideWallHp = 250, CityWallHp = 400, ArchersPerWall = 4;
+    static readonly (int hp, int damage, float cooldown, int arrowSpeed) archer = (20, 3, 3f, 12);
 
     // The dungeon master waits behind the monsters: hp, damage, attack cooldown, range, chase range, speed.
     static readonly (int hp, int damage, float cooldown, float range, float chase, float speed) master = (600, 25, 1.0f, 0.6f, 4f, 2.0f);
@@ -124,7 +124,7 @@ public static class LastBattleScene
         arrowPrefab = global::Build.Prefab<ArcherArrowLastBattle>("ArcherArrowLastBattle");
         arrowPrefab.gameObject.tag = "AdventurerAttackProjectile";
         BoxCollider box = arrowPrefab.gameObject.AddComponent<BoxCollider>();
-        box.size = new Vector3(0.2f, 0.2f, 0.2f);
+        box.size = new Vector3(0.1f, 0.1f, 0.1f);
         box.isTrigger = true;
         arrowPrefab.mainCollider = box;
         arrowPrefab.rgbd = arrowPrefab.gameObject.AddComponent<Rigidbody>();

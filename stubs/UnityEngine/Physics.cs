@@ -65,6 +65,8 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
+        internal float drag;
+
         public Vector3 velocity { get; set; }
 
         public void AddForce(Vector3 force, ForceMode mode)
@@ -97,6 +99,9 @@ namespace UnityEngine
     public static class Physics
     {
         private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        // The project's layer collision matrix: pairs of layers whose colliders never touch.
+        internal static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
@@ -183,7 +188,9 @@ namespace UnityEngine
         {
             foreach (Rigidbody r in Engine.bodies)
             {
-                if (!r.destroyed && r.gameObject.activeInHierarchy) r.transform.position = r.transform.position + r.velocity * dt;
+                if (r.destroyed || !r.gameObject.activeInHierarchy) continue;
+                r.transform.position = r.transform.position + r.velocity * dt;
+                r.velocity = r.velocity * Math.Max(0, 1 - r.drag * dt);
             }
             var live = new List<(Collider c, Bounds b)>();
             foreach (Collider c in Engine.colliders)
@@ -199,6 +206,7 @@ namespace UnityEngine
                 {
                     Collider a = live[i].c, b = live[j].c;
                     if ((!a.isTrigger && !b.isTrigger) || a.gameObject == b.gameObject || !Overlap(live[i].b, live[j].b)) continue;
+                    if (ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
                     var pair = a.GetHashCode() < b.GetHashCode() ? (a, b) : (b, a);
                     now.Add(pair);
                 }

@@ -96,6 +96,10 @@ namespace UnityEngine
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (parent == parentValue) return;
+            for (Transform t = parent; t != null; t = t.parentValue)
+            {
+                if (t == this) return;
+            }
             bool was = gameObject.activeInHierarchy;
             Vector3 pos = position;
             Quaternion rot = rotation;
