@@ -31,7 +31,8 @@ public class EndingTests
         Assert.True(done());
     }
 
-    // The defenders that stand now (walls' archers included) fall at the first hit and do no harm.
+    // The defenders that stand now (the walls and their archers included) fall at the first hit and
+    // do no harm.
     static void Weaken(Scene s)
     {
         foreach (Adventurer a in s.All<Adventurer>())
@@ -64,6 +65,7 @@ public class EndingTests
         Weaken(s);
         WaitFor(s, () => s.ActiveScene == "GoodEnding");
         Assert.Null(s.Get<Manager>());
+        Assert.Null(Engine.Find("CanvasCamera"));
         Assert.Null(s.Get<SoundManager>());
         Assert.Null(s.Get<PartyManager>());
         Assert.Null(s.Get<EndingSaveMonsters>());
@@ -88,7 +90,8 @@ public class EndingTests
     }
 
     // Job 35: the good ending's dialog advances on clicks, StartStory skips to the story, and the
-    // story's end loads Menu; the bad ending plays by itself into Menu, its lines by phrase name.
+    // story's end loads Menu; the bad ending plays by itself, its lines by phrase name, and Finish
+    // loads Menu.
     [Fact]
     public void EndingsTellTheStoryThenLoadMenu()
     {
@@ -114,7 +117,7 @@ public class EndingTests
         s.Wait(2);
         BadEndingManager bad = s.Get<BadEndingManager>();
         Assert.Equal(new[] { "Bold Kingdom", "Minions defeat" }, bad.storyTexts.Take(2).Select(t => t.text));
-        s.Wait(46);
+        s.Run("call BadEndingManager Finish");
         Assert.Equal("Menu", s.ActiveScene);
         s.NoExceptions();
     }

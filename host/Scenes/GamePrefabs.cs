@@ -258,6 +258,11 @@ public static class GamePrefabs
             b.obstacle = b.gameObject.AddComponent<NavMeshObstacle>();
             s.buildings.Add(b);
         }
+        // The Arcanist's stones start with no particles: its count follows the stones from 0.
+        var arcanist = (Arcanist)s.buildings[3];
+        arcanist.particle = Build.Add<ParticleSystem>("Particle", arcanist.transform);
+        var particles = arcanist.particle.main;
+        particles.maxParticles = 0;
         var warRoom = (WarRoom)s.buildings[4];
         warRoom.pins = new List<GameObject>();
         for (int i = 0; i < villages; i++) warRoom.pins.Add(Hidden("Pin_" + i, warRoom.transform));
@@ -336,9 +341,15 @@ public static class GamePrefabs
             e.agent = e.gameObject.AddComponent<NavMeshAgent>();
             e.agent.speed = speed;
         }
-        // The body takes the critical-hit knockback; its drag stops the slide.
-        e.rgbd = e.gameObject.AddComponent<Rigidbody>();
-        e.rgbd.drag = 10;
+        // The body takes the critical-hit knockback; its drag stops the slide. What never moves
+        // (the core, chest, traps, buildings) has no body, so a critical hit leaves the core on
+        // its tile.
+        if (speed > 0)
+        {
+            e.rgbd = e.gameObject.AddComponent<Rigidbody>();
+            e.rgbd.drag = 10;
+        }
+        else Placeholders.keepNull.Add((e, "rgbd"));
         return e;
     }
 

@@ -11,12 +11,13 @@ using Ranks = Manager.Ranks;
 
 public static class GameScene
 {
-    // The grid: 3.75 units a cell, row 4 / column 8 at the origin (Manager.CalculateMatrix). Rows
-    // 0..8 and columns 3..12 fill the camera's 40 x 36 map; the dungeon starts on rows 1..7,
-    // columns 7..12 and the other tiles are for sale. The doors lie east of column 12, on the rows
-    // of the three entrances (0 opened; 1 and 2 open on days 30 and 60).
+    // The grid: 3.75 units a cell, row 4 / column 8 at the origin of the tiles' parent
+    // (Manager.CalculateMatrix reads local positions). Rows 0..8 and columns 4..12 fill the
+    // camera's 40 x 36 map; the dungeon starts on rows 1..7, columns 7..12 and the other tiles are
+    // for sale. The doors lie east of column 12, on the rows of the three entrances (0 opened; 1 and
+    // 2 open on days 30 and 60).
     const float Cell = 3.75f;
-    const int FirstRow = 0, LastRow = 8, FirstCol = 3, LastCol = 12, DungeonFirstRow = 1, DungeonLastRow = 7, DungeonFirstCol = 7;
+    const int FirstRow = 0, LastRow = 8, FirstCol = 4, LastCol = 12, DungeonFirstRow = 1, DungeonLastRow = 7, DungeonFirstCol = 7;
     static readonly int[] entranceRows = { 4, 1, 7 };
 
     // Tutorial tasks in TutorialManager.Tasks order: objectives each has (the highest index its
@@ -153,7 +154,11 @@ public static class GameScene
 
     static Transform Dungeon(Manager m)
     {
+        // The dungeon sits one cell west of the world origin, so the doors' cell is centred on
+        // x 15: the boss's stop before its dialog (x 16, AStarScriptBoss) and the cutscene camera
+        // (x 15.5, PartyManager) are at the door, outside the entrance tiles (x 9.4..13.1).
         GameObject dungeon = Obj("Dungeon");
+        dungeon.transform.position = new Vector3(-Cell, 0, 0);
         m.surface = dungeon.AddComponent<NavMeshSurface>();
         m.tilesHolder = Obj("Tiles", dungeon.transform);
         Expansion expansion = Add<Expansion>("Expansions", dungeon.transform, false);
@@ -254,6 +259,7 @@ public static class GameScene
         m.multipleSelection.spriteRenderer = m.multipleSelection.gameObject.AddComponent<SpriteRenderer>();
         m.multipleSelection.mainCollider = Box(m.multipleSelection.gameObject, Vector3.zero);
         m.multipleSelection.mainCollider.enabled = false;
+        m.multipleSelection.gameObject.layer = Program.SelectionBox;
         return dungeon.transform;
     }
 

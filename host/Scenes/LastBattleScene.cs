@@ -42,6 +42,7 @@ public static class LastBattleScene
         CameraScriptLastBattle cameraScript = camera.gameObject.AddComponent<CameraScriptLastBattle>();
         cameraScript.thisCamera = camera;
 
+        // The battle's music and sounds play on the SoundManager carried over from the Game.
         LastBattleManager battle = global::Build.Add<LastBattleManager>("LastBattleManager");
         battle.mainCamera = cameraScript;
         battle.soundManager = Manager.instance.soundManager;
@@ -65,14 +66,18 @@ public static class LastBattleScene
         battle.castleYardAdventurers = Defenders("CastleYard", castleYardDefenders, battle.castleYardAdventurersHolder, partyManager);
         battle.wallHealthBar.target = battle.outsideWall;
 
-        battle.dungeonMaster = (DungeonMaster)Unit(typeof(DungeonMaster), "DungeonMaster", LayerMask.NameToLayer("Monsters"), "Monster", null);
-        HealthBar(battle.dungeonMaster);
-        Stats(battle.dungeonMaster, master.hp, master.damage, master.cooldown);
-        battle.dungeonMaster.distanceToAttack = master.range;
-        battle.dungeonMaster.distanceToChase = master.chase;
-        battle.dungeonMaster.agent = battle.dungeonMaster.gameObject.AddComponent<NavMeshAgent>();
-        battle.dungeonMaster.agent.speed = master.speed;
-        battle.dungeonMaster.transform.position = new Vector3(-24f, 0, 0);
+        // The dungeon master walks and takes knockback like the Game's monsters (agent and body with
+        // drag on its own object).
+        DungeonMaster dm = battle.dungeonMaster = (DungeonMaster)Unit(typeof(DungeonMaster), "DungeonMaster", "Dungeon Master", LayerMask.NameToLayer("Monsters"), "Monster", null);
+        HealthBar(dm);
+        Stats(dm, master.hp, master.damage, master.cooldown);
+        dm.distanceToAttack = master.range;
+        dm.distanceToChase = master.chase;
+        dm.agent = dm.gameObject.AddComponent<NavMeshAgent>();
+        dm.agent.speed = master.speed;
+        dm.rgbd = dm.gameObject.AddComponent<Rigidbody>();
+        dm.rgbd.drag = 10;
+        dm.transform.position = new Vector3(-24f, 0, 0);
 
         foreach (GameObject later in new[] { battle.cityHolder, battle.cityAdventurersHolder, battle.castleYardHolder, battle.castleYardAdventurersHolder })
         {
@@ -81,13 +86,13 @@ public static class LastBattleScene
     }
 
     // A wall across the way (z -6..6) with a gate and two wall pieces whose sprites change when it
-    // falls, and its archers standing on top (y 3): above the wall's box, so their line of sight
-    // and arrows pass over it down to the monsters at its foot. Monsters hit it as an "Adventurer"
-    // on the Wall layer; its hp shows on the battle's wall health bar.
+    // falls, and its archers standing on top of it (y 3). Monsters fight it as an "Adventurer" (on
+    // AdventurersCombat, the layer their masks and shots reach; the archers' line of sight does
+    // not stop at it); its hp shows on the battle's wall health bar.
     static Wall MakeWall(string name, Wall.Location location, float x, int hp, LastBattleManager battle)
     {
         Transform area = (location == Wall.Location.Outside ? battle.outsideHolder : battle.cityHolder).transform;
-        Wall wall = (Wall)Unit(typeof(Wall), name, LayerMask.NameToLayer("Wall"), "Adventurer", area);
+        Wall wall = (Wall)Unit(typeof(Wall), name, "Wall", LayerMask.NameToLayer("AdventurersCombat"), "Adventurer", area);
         ((BoxCollider)wall.mainCollider).size = new Vector3(1f, 1f, 12f);
         wall.transform.position = new Vector3(x, 0, 0);
         wall.location = location;
@@ -105,7 +110,7 @@ public static class LastBattleScene
         wall.archers = new List<Adventurer>();
         for (int i = 0; i < ArchersPerWall; i++)
         {
-            var a = (ArcherLastBattle)Unit(typeof(ArcherLastBattle), name + "Archer_" + (i + 1), LayerMask.NameToLayer("AdventurersCombat"), "Adventurer", area);
+            var a = (ArcherLastBattle)Unit(typeof(ArcherLastBattle), name + "Archer_" + (i + 1), "Archer", LayerMask.NameToLayer("AdventurersCombat"), "Adventurer", area);
             ((BoxCollider)a.mainCollider).size = new Vector3(0.3f, 1f, 0.3f);
             a.transform.position = new Vector3(x, 3f, -4.5f + 3f * i);
             HealthBar(a);
@@ -116,13 +121,14 @@ public static class LastBattleScene
         return wall;
     }
 
-    // An arrow (an asset, so built once): a small trigger box flying by its own rigidbody, tagged as
-    // an adventurer's shot, which the monsters take damage from.
+    // An arrow (an asset, so built once): a small trigger box flying by its own rigidbody on the
+    // adventurers' shot layer, tagged as an adventurer's shot, which the monsters take damage from.
     static ArcherArrowLastBattle ArrowPrefab()
     {
         if (arrowPrefab != null) return arrowPrefab;
         arrowPrefab = global::Build.Prefab<ArcherArrowLastBattle>("ArcherArrowLastBattle");
         arrowPrefab.gameObject.tag = "AdventurerAttackProjectile";
+        arrowPrefab.gameObject.layer = Program.AdventurerShots;
         BoxCollider box = arrowPrefab.gameObject.AddComponent<BoxCollider>();
         box.size = new Vector3(0.1f, 0.1f, 0.1f);
         box.isTrigger = true;
@@ -149,12 +155,12 @@ public static class LastBattleScene
     }
 
     // An entity of the scene: its box (body and click area) and a sprite with its animator.
-    static Entity Unit(System.Type type, string name, int layer, string tag, Transform parent)
+    static Entity Unit(System.Type type, string name, string typeName, int layer, string tag, Transform parent)
     {
         Entity e = (Entity)global::Build.Object(name, parent).AddComponent(type);
         e.gameObject.layer = layer;
         e.gameObject.tag = tag;
-        e.typeName = name;
+        e.typeName = typeName;
         e.mainCollider = e.clickArea = e.gameObject.AddComponent<BoxCollider>();
         e.spriteRenderer = global::Build.Add<SpriteRenderer>("Sprite", e.transform);
         e.animator = e.spriteRenderer.gameObject.AddComponent<Animator>();

@@ -8,8 +8,10 @@ namespace UnityEngine
 {
     public class Object
     {
+        private static int lastId;
         private string objectName;
         internal bool destroyed;
+        internal readonly int instanceId = ++lastId;
 
         public virtual string name
         {

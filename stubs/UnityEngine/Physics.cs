@@ -98,7 +98,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        private static List<(Collider, Collider)> touching = new List<(Collider, Collider)>();
 
         // The project's layer collision matrix: pairs of layers whose colliders never touch.
         internal static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
@@ -197,8 +197,13 @@ namespace UnityEngine
             {
                 if (c.Live) live.Add((c, c.bounds));
             }
-            live.Sort((p, q) => (p.b.center.x - p.b.size.x / 2).CompareTo(q.b.center.x - q.b.size.x / 2));
-            var now = new HashSet<(Collider, Collider)>();
+            // Ordered by position then creation, so runs repeat exactly.
+            live.Sort((p, q) =>
+            {
+                int byX = (p.b.center.x - p.b.size.x / 2).CompareTo(q.b.center.x - q.b.size.x / 2);
+                return byX != 0 ? byX : p.c.instanceId.CompareTo(q.c.instanceId);
+            });
+            var now = new List<(Collider, Collider)>();
             for (int i = 0; i < live.Count; i++)
             {
                 float maxX = live[i].b.center.x + live[i].b.size.x / 2;
@@ -207,17 +212,18 @@ namespace UnityEngine
                     Collider a = live[i].c, b = live[j].c;
                     if ((!a.isTrigger && !b.isTrigger) || a.gameObject == b.gameObject || !Overlap(live[i].b, live[j].b)) continue;
                     if (ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
-                    var pair = a.GetHashCode() < b.GetHashCode() ? (a, b) : (b, a);
-                    now.Add(pair);
+                    now.Add(a.instanceId < b.instanceId ? (a, b) : (b, a));
                 }
             }
+            var before = new HashSet<(Collider, Collider)>(touching);
+            var after = new HashSet<(Collider, Collider)>(now);
             foreach (var pair in now)
             {
-                if (!touching.Contains(pair)) Notify(pair, "OnTriggerEnter");
+                if (!before.Contains(pair)) Notify(pair, "OnTriggerEnter");
             }
             foreach (var pair in touching)
             {
-                if (!now.Contains(pair) && pair.Item1.Live && pair.Item2.Live) Notify(pair, "OnTriggerExit");
+                if (!after.Contains(pair) && pair.Item1.Live && pair.Item2.Live) Notify(pair, "OnTriggerExit");
             }
             touching = now;
         }
@@ -239,7 +245,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            touching = new HashSet<(Collider, Collider)>();
+            touching = new List<(Collider, Collider)>();
         }
     }
 }
