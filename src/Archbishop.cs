@@ -106,6 +106,8 @@ public class Archbishop : Boss, IBoss, IKillable {
 
     public void Dead() {
         base.Dead();
-        Manager.instance.UnlockAchievement("achievement_03");
+        // Its first death only revives it; the achievement comes with the defeat.
+        if (Manager.instance.partyManager.bossDefeated)
+            Manager.instance.UnlockAchievement("achievement_03");
     }
 }

@@ -254,7 +254,9 @@ public class MagicInfuserInfo : MonoBehaviour
         Manager.instance.tutorialManager.CompleteTaskObjetive(TutorialManager.Tasks.Magic, 2);
 
         Manager.instance.soundManager.PlayFxSound(21, 1f);
-        Manager.instance.UnlockAchievement("achivement_19");
+        // A load replays the saved infusion (SaveManager.LoadMagicInfuser): no achievement then.
+        if (!Manager.instance.saveManager.isLoading)
+            Manager.instance.UnlockAchievement("achivement_19");
     }
 
     /// <summary>

@@ -28,7 +28,7 @@ namespace Steamworks
         {
             for (; storedCount < achievements.Count; storedCount++)
             {
-                System.Console.WriteLine("Steam achievement stored: " + achievements[storedCount]);
+                UnityEngine.Engine.log("Steam achievement stored: " + achievements[storedCount]);
             }
             return true;
         }

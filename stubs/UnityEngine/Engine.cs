@@ -391,6 +391,7 @@ namespace UnityEngine
             quitRequested = false;
             exceptions.Clear();
             Physics.Reset();
+            Steamworks.SteamUserStats.Reset();
             Time.Reset();
             Input.EndFrame();
         }
