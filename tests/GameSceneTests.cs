@@ -1,5 +1,5 @@
-// The Game scene through its builder: a new game starts and idles, console messages (job 37),
-// camera pan and zoom (job 38).
+// The Game scene through its builder: a new game starts and idles, the tutorial's tasks (job 7),
+// console messages (job 37), camera pan and zoom (job 38).
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -28,6 +28,29 @@ public class GameSceneTests
         Assert.True(m.soundManager.musicSource.isPlaying);
         Assert.Equal(PathsManager.PathValidation.Invalid, m.pathsManager.isValid);
         Assert.Equal(4, m.tiles.Single(t => t.name == "Tile_r04_c12").index_row);
+    }
+
+    [Fact]
+    public void TutorialTasksAdvanceInOrderThroughTheirObjectivesAndOkButton()
+    {
+        using Scene s = NewGame();
+        s.Wait(2);
+        TutorialManager tutorial = s.Get<TutorialManager>();
+        // Path objectives are ignored while the Camera task is current.
+        s.Run("call Editor OpenEditor", "call Editor CloseEditor", "key LeftArrow");
+        Assert.Equal(0, tutorial.taskIndex);
+        Assert.Equal(1, tutorial.objectiveIndex);
+        Input.nextScroll = new Vector2(0, 1);
+        s.Wait(1.5f);
+        Assert.Equal(2, tutorial.tasks[0].objectivesCompleted);
+        s.Run("call Task_Camera ClickOkButton");
+        s.Wait(1);
+        Assert.Equal(1, tutorial.taskIndex);
+        Assert.False(tutorial.tasks[0].gameObject.activeSelf);
+        Assert.True(tutorial.tasks[1].gameObject.activeSelf);
+        s.Run("call Editor OpenEditor", "call Editor ChangeEditChoice 1");
+        Assert.Equal(2, tutorial.tasks[1].objectivesCompleted);
+        s.NoExceptions();
     }
 
     [Fact]
