@@ -112,7 +112,6 @@ public class MenuManager : MonoBehaviour {
                 saveExist = true;
                 //GET DATA
                 BinaryFormatter bf = new BinaryFormatter();
-                bf.Binder = new SaveDataBinder();
                 FileStream file = File.Open(saveDataPath, FileMode.Open);
                 SaveData saveData = (SaveData)bf.Deserialize(file);
                 file.Close();

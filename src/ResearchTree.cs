@@ -20,11 +20,6 @@ public class ResearchTree : MonoBehaviour
     /// </summary>
     public void UnlockNode(int nodeID)
     {
-        if (nodeID < 0 || nodeID >= allNodes.Count)
-        {
-            return;
-        }
-
         ResearchInfo node = allNodes[nodeID];
 
         if (unlockedNodes.Contains(node))
@@ -48,10 +43,7 @@ public class ResearchTree : MonoBehaviour
         unlockedNodes.Add(node);
         node.unlockedMark.SetActive(true);
 
-        if (node.onUnlock != null)
-        {
-            node.onUnlock.Invoke();
-        }
+        node.onUnlock.Invoke();
 
         Manager.instance.tutorialManager.CompleteTaskObjetive(TutorialManager.Tasks.ResearchTree, 0);
     }

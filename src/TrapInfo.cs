@@ -13,13 +13,12 @@ public class TrapInfo : MonoBehaviour
     public Image experience;
     public Text rank;
     public GameObject buttons;
-    public Button closeButton;
 
     public Trap currentTrap;
 
     public CanvasGroup canvasGroup;
 
-    public void UpdateInfo(Trap info, bool show = false, bool showButtons = true)
+    public void UpdateInfo(Trap info, bool show = false)
     {
         // Without show set, the panel refreshes only while it is open on this trap.
         if (show || (currentTrap == info && gameObject.activeInHierarchy))
@@ -42,7 +41,7 @@ public class TrapInfo : MonoBehaviour
             rank.text = info.rank.ToString();
 
             // Pick-up and sell buttons are offered only while the day has not started.
-            if (showButtons) ShowButtons(!Manager.instance.dayStarted);
+            ShowButtons(!Manager.instance.dayStarted);
 
             // Other info panels are hidden before this one is animated in.
             Manager.instance.HideInfos();
@@ -65,7 +64,6 @@ public class TrapInfo : MonoBehaviour
     public void ShowButtons(bool show)
     {
         buttons.SetActive(show);
-        closeButton.gameObject.SetActive(true);
     }
 
     public void HideInfo()

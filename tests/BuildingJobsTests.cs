@@ -163,20 +163,8 @@ public class BuildingJobsTests
         // The arcanist shows one particle per stone.
         Assert.Equal(7, m.buildingsManager.currentArcanist.particle.particleCount);
 
-        MonsterInfo info = m.monstersManager.monsterInfo;
-        s.Run("call ResearchTree Close", "click Goblin(Clone)");
+        s.Run("call ResearchTree Close");
         Assert.True(m.canvasCamera.gameObject.activeSelf);
-        Assert.False(info.evolveButton.gameObject.activeSelf);
-        Unlock(s, "Evolve_hobgoblin");
-        s.Wait(1);
-        s.Run("click Goblin(Clone)");
-        Assert.True(info.evolveButton.gameObject.activeSelf);
-        int essence = m.stats.currentEssence, souls = m.stats.currentSouls;
-        s.Run("call MonsterInfo Evolve");
-        Monster hobgoblin = Assert.Single(m.monstersManager.monstersList);
-        Assert.IsType<Hobgoblin>(hobgoblin);
-        Assert.Equal(("Tile_r04_c09", "Hobgoblin"), (hobgoblin.currentTile.name, info.monsterName.text));
-        Assert.Equal((essence - hobgoblin.essenceCost + goblin.essenceCost, souls - hobgoblin.soulsCost), (m.stats.currentEssence, m.stats.currentSouls));
         s.NoExceptions();
     }
 

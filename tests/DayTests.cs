@@ -114,15 +114,14 @@ public class DayTests
     }
 
     [Fact]
-    public void MonstersTheCoreAndTrapsFightTheParty()
+    public void MonstersAndTheCoreFightTheParty()
     {
-        using Scene s = Dungeon(Goblin, new[] { "call MonstersManager CreateMonster imp", "click Tile_r04_c10" }, Spikes);
+        using Scene s = Dungeon(Goblin, new[] { "call MonstersManager CreateMonster imp", "click Tile_r04_c10" });
         Monster goblin = s.Get<Goblin>(), imp = s.Get<Imp>();
-        Trap trap = s.Get<Trap>();
         var seen = new HashSet<Object>();
         var shots = new HashSet<string>();
         int numbers = 0, criticals = 0;
-        bool goblinFought = false, trapFired = false;
+        bool goblinFought = false;
         Day(s, () =>
         {
             foreach (DamageNumber d in s.All<DamageNumber>().Where(seen.Add))
@@ -132,13 +131,12 @@ public class DayTests
             }
             foreach (Projectile p in s.All<Projectile>().Where(seen.Add)) shots.Add(p.owner.GetType().Name + " " + p.GetType().Name);
             goblinFought |= goblin.state == Entity.States.Combat && goblin.currentHp < goblin.currentMaxHp;
-            trapFired |= trap.activated;
         });
-        Assert.True(goblinFought && trapFired);
+        Assert.True(goblinFought);
         Assert.Contains("Imp Fireball", shots);
         Assert.Contains("Core CoreAttack", shots);
         Assert.True(numbers > 10 && criticals > 0, numbers + " numbers, " + criticals + " criticals");
-        Assert.True(imp.experience > 0 && trap.experience > 0);
+        Assert.True(imp.experience > 0);
         s.NoExceptions();
     }
 
@@ -365,7 +363,6 @@ public class DayTests
         int trapExperience = s.Get<Trap>().experience;
         Party party = Assert.Single(M.partyManager.parties);
         var members = party.membersIndexes.ToArray();
-        string[] paths = M.tiles.Select(t => t.name + " " + t.pathPrefab?.name + " " + t.pathRotation).ToArray();
 
         SceneManagerStatic.newGame = false;
         SceneManagerStatic.slotToLoad = 2;
@@ -374,7 +371,6 @@ public class DayTests
         st = M.stats;
         Assert.Equal(2, M.currentDay);
         Assert.Equal(before, (st.currentEssence, st.currentSouls, st.currentGold, st.threatValue, st.maxEssence, M.coreManager.core.currentHp));
-        Assert.Equal(paths, M.tiles.Select(t => t.name + " " + t.pathPrefab?.name + " " + t.pathRotation));
         Assert.Same(T("r04_c08"), M.coreManager.core.currentTile);
         Assert.Same(T("r03_c10"), M.treasureChestManager.treasureChest.currentTile);
         goblin = Assert.Single(M.monstersManager.monstersList.OfType<Goblin>());

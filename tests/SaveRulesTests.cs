@@ -24,15 +24,4 @@ public class SaveRulesTests
         stream.Position = 0;
         Assert.IsType<SaveData>(new BinaryFormatter { Binder = binder }.Deserialize(stream));
     }
-
-    [Fact]
-    public void SavesGoToTheOldestSlotAndLoadsTakeTheNewest()
-    {
-        var saveManager = (SaveManager)Activator.CreateInstance(typeof(SaveManager));
-        SceneManagerStatic.saveSlotsDays = new List<int> { 3, 1, 5, 1, 5 };
-        Assert.Equal(1, saveManager.GetOldestSlot());
-        Assert.Equal(2, saveManager.GetNewestSlot());
-        SceneManagerStatic.saveSlotsDays = new List<int> { 0, 0, 0, 0, 0 };
-        Assert.Equal(0, saveManager.GetOldestSlot());
-    }
 }

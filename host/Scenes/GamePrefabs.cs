@@ -151,7 +151,7 @@ public static class GamePrefabs
 
     public static void Wire(Manager manager)
     {
-        if (set == null || set.core == null) set = Make(manager.raids != null && manager.raids.villages != null ? manager.raids.villages.Count : 0);
+        if (set == null || set.core == null) set = MakeSet(manager.raids.villages.Count);
         manager.monstersManager.monstersPrefabs = new List<Monster>(set.monsters);
         manager.monstersManager.explosionPrefab = set.explosion;
         manager.partyManager.adventurersPrefabs = new List<Adventurer>(set.adventurers);
@@ -167,17 +167,17 @@ public static class GamePrefabs
         manager.console.informationPrefab = set.information;
     }
 
-    static Set Make(int villages)
+    static Set MakeSet(int villages)
     {
         var s = new Set();
         var shot = new Dictionary<string, Projectile>();
         foreach (var row in shots)
         {
-            Projectile p = (Projectile)Build.Prefab(row.name).AddComponent(row.type);
+            Projectile p = (Projectile)Make.Prefab(row.name).AddComponent(row.type);
             bool monsterShot = row.type == typeof(Fireball) || row.type == typeof(CoreAttack);
             p.gameObject.tag = monsterShot ? "MonsterAttackProjectile" : "AdventurerAttackProjectile";
             p.gameObject.layer = monsterShot ? Program.MonsterShots : Program.AdventurerShots;
-            p.mainCollider = Box(p.gameObject, new Vector3(0.2f, 0.2f, 0.2f), true);
+            p.mainCollider = Make.Box(p.gameObject, new Vector3(0.2f, 0.2f, 0.2f), true);
             p.rgbd = p.gameObject.AddComponent<Rigidbody>();
             p.speed = row.speed;
             p.destroyAfterHit = row.destroyAfterHit;
@@ -218,10 +218,10 @@ public static class GamePrefabs
         }
         ((Warlock)s.bosses[3]).fireballPrefab = (MageFireball)shot["MageFireball"];
         Archbishop archbishop = (Archbishop)s.bosses[2];
-        archbishop.halo = Hidden("Halo", archbishop.transform);
+        archbishop.halo = Make.Object("Halo", archbishop.transform, false);
         archbishop.halo.transform.localScale = Vector3.zero;
-        ((NewHero)s.bosses[5]).sword = Hidden("Sword", s.bosses[5].transform);
-        ((EnslavedTroll)s.bosses[1]).spitParticle = Hidden("SpitParticle", s.bosses[1].transform).AddComponent<ParticleSystem>();
+        ((NewHero)s.bosses[5]).sword = Make.Object("Sword", s.bosses[5].transform, false);
+        ((EnslavedTroll)s.bosses[1]).spitParticle = Make.Add<ParticleSystem>("SpitParticle", s.bosses[1].transform, false);
         ((Archer)s.adventurers[1]).arrowPrefab = (ArcherArrow)shot["ArcherArrow"];
         ((Mage)s.adventurers[3]).fireballPrefab = (MageFireball)shot["MageFireball"];
         ((Healer)s.adventurers[4]).potionPrefab = (HealerPotion)shot["HealerPotion"];
@@ -229,8 +229,8 @@ public static class GamePrefabs
         s.core = (Core)Unit(typeof(Core), CoreLayer, "Monster", Lying(1.5f), 0f);
         Stats(s.core, core.hp, core.damage, core.cooldown, core.range, 0f);
         s.core.coreAttack = (CoreAttack)shot["CoreAttack"];
-        s.core.coreSprites = Sprites("Core", 4);
-        s.core.liquid = Build.Add<Animator>("Liquid", s.core.transform);
+        s.core.coreSprites = Make.Sprites("Core", 4);
+        s.core.liquid = Make.Add<Animator>("Liquid", s.core.transform);
         s.chest = (TreasureChest)Unit(typeof(TreasureChest), 0, "Untagged", Lying(1.2f), 0f);
         s.chest.typeName = "Treasure";
 
@@ -241,9 +241,9 @@ public static class GamePrefabs
             t.essenceCost = row.essence;
             t.initChanceToActivate = t.chanceToActivate = row.chance;
             Stats(t, 0, row.damage, 0f, 0f, 0f);
-            GameObject attack = Build.Object("Attack", t.transform);
+            GameObject attack = Make.Object("Attack", t.transform);
             attack.tag = "TrapAttack";
-            t.attackCollider = Box(attack, Lying(2.5f), true);
+            t.attackCollider = Make.Box(attack, Lying(2.5f), true);
             t.attackCollider.enabled = false;
             s.traps.Add(t);
         }
@@ -260,51 +260,51 @@ public static class GamePrefabs
         }
         // The Arcanist's stones start with no particles: its count follows the stones from 0.
         var arcanist = (Arcanist)s.buildings[3];
-        arcanist.particle = Build.Add<ParticleSystem>("Particle", arcanist.transform);
+        arcanist.particle = Make.Add<ParticleSystem>("Particle", arcanist.transform);
         var particles = arcanist.particle.main;
         particles.maxParticles = 0;
         var warRoom = (WarRoom)s.buildings[4];
         warRoom.pins = new List<GameObject>();
-        for (int i = 0; i < villages; i++) warRoom.pins.Add(Hidden("Pin_" + i, warRoom.transform));
-        warRoom.rewardAvailableIcon = Hidden("RewardAvailable", warRoom.transform);
+        for (int i = 0; i < villages; i++) warRoom.pins.Add(Make.Object("Pin_" + i, warRoom.transform, false));
+        warRoom.rewardAvailableIcon = Make.Object("RewardAvailable", warRoom.transform, false);
         var infuser = (MagicInfuser)s.buildings[6];
         infuser.elements = new List<GameObject>();
         foreach (Manager.MagicElements e in Enum.GetValues(typeof(Manager.MagicElements)))
         {
-            if (e != Manager.MagicElements.None) infuser.elements.Add(Hidden("Element_" + e, infuser.transform));
+            if (e != Manager.MagicElements.None) infuser.elements.Add(Make.Object("Element_" + e, infuser.transform, false));
         }
 
         foreach (string name in paths)
         {
-            Path p = Build.Prefab<Path>(name);
+            Path p = Make.Prefab<Path>(name);
             p.gameObject.tag = "Path";
-            Box(p.gameObject, Lying(3.75f, 0.1f), false);
-            p.spriteRenderer = Build.Add<SpriteRenderer>("Sprite", p.transform);
-            p.spritesList = Sprites(name, Enum.GetValues(typeof(Manager.Ranks)).Length);
+            Make.Box(p.gameObject, Lying(3.75f, 0.1f), false);
+            p.spriteRenderer = Make.Add<SpriteRenderer>("Sprite", p.transform);
+            p.spritesList = Make.Sprites(name, Enum.GetValues(typeof(Manager.Ranks)).Length);
             s.paths.Add(p);
         }
 
-        s.explosion = Build.Prefab<Explosion>("Explosion");
+        s.explosion = Make.Prefab<Explosion>("Explosion");
         s.explosion.gameObject.tag = "AreaDamage";
-        s.explosion.explosionCollider = Box(s.explosion.gameObject, Lying(2.5f), true);
+        s.explosion.explosionCollider = Make.Box(s.explosion.gameObject, Lying(2.5f), true);
         s.explosion.explosionCollider.enabled = false;
 
-        s.damageNumber = Build.Prefab<DamageNumber>("DamageNumber");
-        s.damageNumber.damageText = Build.Add<Text>("DamageText", s.damageNumber.transform);
+        s.damageNumber = Make.Prefab<DamageNumber>("DamageNumber");
+        s.damageNumber.damageText = Make.Add<Text>("DamageText", s.damageNumber.transform);
 
-        s.statusEffect = Build.Prefab<StatusEffect>("StatusEffect");
+        s.statusEffect = Make.Prefab<StatusEffect>("StatusEffect");
         s.statusEffect.rectTransform = (RectTransform)s.statusEffect.transform;
         s.statusEffect.spriteRenderer = s.statusEffect.gameObject.AddComponent<SpriteRenderer>();
 
         // ConsoleInformation reads its height from child 0 and the layout its own sizeDelta.
-        s.information = Build.Prefab<ConsoleInformation>("ConsoleInformation");
+        s.information = Make.Prefab<ConsoleInformation>("ConsoleInformation");
         s.information.rectTransform = (RectTransform)s.information.transform;
         s.information.rectTransform.sizeDelta = new Vector2(420, 40);
-        RectTransform panel = (RectTransform)Build.Add<Image>("Panel", s.information.transform).transform;
+        RectTransform panel = (RectTransform)Make.Add<Image>("Panel", s.information.transform).transform;
         panel.sizeDelta = new Vector2(420, 40);
-        s.information.icon = Build.Add<Image>("Icon", panel);
-        s.information.iconText = Build.Add<Text>("IconText", s.information.icon.transform);
-        s.information.informationText = Build.Add<Text>("InformationText", panel);
+        s.information.icon = Make.Add<Image>("Icon", panel);
+        s.information.iconText = Make.Add<Text>("IconText", s.information.icon.transform);
+        s.information.informationText = Make.Add<Text>("InformationText", panel);
         return s;
     }
 
@@ -323,29 +323,26 @@ public static class GamePrefabs
     static Entity Unit(Type type, int layer, string tag, Vector3 size, float speed)
     {
         string name = type.Name;
-        Entity e = (Entity)Build.Prefab(name).AddComponent(type);
+        Entity e = (Entity)Make.Prefab(name).AddComponent(type);
         e.gameObject.layer = layer;
         e.gameObject.tag = tag;
         e.typeName = System.Text.RegularExpressions.Regex.Replace(name, "(?<=[a-z])(?=[A-Z])", " ");
-        e.mainCollider = e.clickArea = Box(e.gameObject, size, false);
-        e.spriteRenderer = Build.Add<SpriteRenderer>("Sprite", e.transform);
+        e.mainCollider = e.clickArea = Make.Box(e.gameObject, size, false);
+        e.spriteRenderer = Make.Add<SpriteRenderer>("Sprite", e.transform);
         e.animator = e.spriteRenderer.gameObject.AddComponent<Animator>();
-        e.statusEffects = Hidden("StatusEffects", e.transform).AddComponent<StatusEffectsEntity>();
-        e.healthBar = Hidden("HealthBar", e.transform).AddComponent<HealthBar>();
+        e.statusEffects = Make.Add<StatusEffectsEntity>("StatusEffects", e.transform, false);
+        e.healthBar = Make.Add<HealthBar>("HealthBar", e.transform, false);
         e.healthBar.target = e;
-        e.healthBar.healthBar = Build.Object("Fill", e.healthBar.transform).transform;
-        e.selection = Hidden("Selection", e.transform);
-        e.immobilizeWeb = Hidden("ImmobilizeWeb", e.transform);
+        e.healthBar.healthBar = Make.Object("Fill", e.healthBar.transform).transform;
+        e.selection = Make.Object("Selection", e.transform, false);
+        e.immobilizeWeb = Make.Object("ImmobilizeWeb", e.transform, false);
+        // Units that move get the agent and a body: the body takes the critical-hit knockback and
+        // its drag stops the slide. What never moves (the core, chest, traps, buildings) has no
+        // body, so a critical hit leaves the core on its tile.
         if (speed > 0)
         {
             e.agent = e.gameObject.AddComponent<NavMeshAgent>();
             e.agent.speed = speed;
-        }
-        // The body takes the critical-hit knockback; its drag stops the slide. What never moves
-        // (the core, chest, traps, buildings) has no body, so a critical hit leaves the core on
-        // its tile.
-        if (speed > 0)
-        {
             e.rgbd = e.gameObject.AddComponent<Rigidbody>();
             e.rgbd.drag = 10;
         }
@@ -370,27 +367,5 @@ public static class GamePrefabs
     static void Base(Entity e, string field, object value)
     {
         typeof(Entity).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(e, value);
-    }
-
-    static BoxCollider Box(GameObject go, Vector3 size, bool trigger)
-    {
-        BoxCollider box = go.AddComponent<BoxCollider>();
-        box.size = size;
-        box.isTrigger = trigger;
-        return box;
-    }
-
-    static GameObject Hidden(string name, Transform parent)
-    {
-        GameObject go = Build.Object(name, parent);
-        go.SetActive(false);
-        return go;
-    }
-
-    static List<Sprite> Sprites(string name, int count)
-    {
-        var list = new List<Sprite>();
-        for (int i = 0; i < count; i++) list.Add(new Sprite { name = name + "_" + i });
-        return list;
     }
 }

@@ -51,23 +51,23 @@ public static class GameScene
     {
         // The managers' root comes first, so Manager.Awake sets Manager.instance before the other
         // roots wake.
-        Transform managers = Obj("Managers").transform;
-        Manager m = Add<Manager>("Manager", managers);
-        m.pathsManager = Add<PathsManager>("PathsManager", managers);
-        m.coreManager = Add<CoreManager>("CoreManager", managers);
-        m.monstersManager = Add<MonstersManager>("MonstersManager", managers);
-        m.partyManager = Add<PartyManager>("PartyManager", managers);
-        m.trapsManager = Add<TrapsManager>("TrapsManager", managers);
-        m.treasureChestManager = Add<TreasureChestManager>("TreasureChestManager", managers);
-        m.buildingsManager = Add<BuildingsManager>("BuildingsManager", managers);
-        m.statusEffectManager = Add<StatusEffectManager>("StatusEffectManager", managers);
-        m.mapManager = Add<MapManager>("MapManager", managers);
-        m.soundManager = Add<SoundManager>("SoundManager", managers);
-        m.saveManager = Add<SaveManager>("SaveManager", managers);
-        m.stats = Add<Stats>("Stats", managers);
+        Transform managers = Make.Object("Managers").transform;
+        Manager m = Make.Add<Manager>("Manager", managers);
+        m.pathsManager = Make.Add<PathsManager>("PathsManager", managers);
+        m.coreManager = Make.Add<CoreManager>("CoreManager", managers);
+        m.monstersManager = Make.Add<MonstersManager>("MonstersManager", managers);
+        m.partyManager = Make.Add<PartyManager>("PartyManager", managers);
+        m.trapsManager = Make.Add<TrapsManager>("TrapsManager", managers);
+        m.treasureChestManager = Make.Add<TreasureChestManager>("TreasureChestManager", managers);
+        m.buildingsManager = Make.Add<BuildingsManager>("BuildingsManager", managers);
+        m.statusEffectManager = Make.Add<StatusEffectManager>("StatusEffectManager", managers);
+        m.mapManager = Make.Add<MapManager>("MapManager", managers);
+        m.soundManager = Make.Add<SoundManager>("SoundManager", managers);
+        m.saveManager = Make.Add<SaveManager>("SaveManager", managers);
+        m.stats = Make.Add<Stats>("Stats", managers);
         m.maxMonstersInTile = 3;
         m.tiles = new List<Tile>();
-        m.magicElementsSprites = Sprites("MagicElement", 8);
+        m.magicElementsSprites = Make.Sprites("MagicElement", 8);
         m.magicElementsMaterials = new List<Material>();
         for (int i = 1; i <= 8; i++) m.magicElementsMaterials.Add(new Material { name = "Magic_" + (Manager.MagicElements)i });
         Lists(m);
@@ -75,7 +75,7 @@ public static class GameScene
 
         // Main camera looking down on the map, and the world-space canvas (damage numbers, crow-nest
         // panels) that the research tree hides.
-        GameObject cameraObject = Obj("Main Camera");
+        GameObject cameraObject = Make.Object("Main Camera");
         cameraObject.transform.position = new Vector3(0, 110, 0);
         cameraObject.transform.rotation = Quaternion.Euler(90, 0, 0);
         Camera camera = cameraObject.AddComponent<Camera>();
@@ -83,10 +83,10 @@ public static class GameScene
         m.mainCamera = cameraObject.AddComponent<CameraScript>();
         m.mainCamera.thisCamera = camera;
         m.mainCamera.minZoom = 4;
-        m.canvasCamera = Add<Canvas>("CanvasCamera");
+        m.canvasCamera = Make.Add<Canvas>("CanvasCamera");
         m.canvasCamera.transform.rotation = Quaternion.Euler(90, 0, 0);
 
-        GameObject overlay = Obj("CanvasOverlay");
+        GameObject overlay = Make.Object("CanvasOverlay");
         ((RectTransform)overlay.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         overlay.AddComponent<Canvas>();
         m.canvasOverlayScaler = overlay.AddComponent<CanvasScaler>();
@@ -102,14 +102,14 @@ public static class GameScene
         Merchant(m, ui, dungeon);
 
         // Kept by EndingSaveMonsters.Awake for the last battle: a root of its own.
-        Add<EndingSaveMonsters>("EndingSaveMonsters");
+        Make.Add<EndingSaveMonsters>("EndingSaveMonsters");
 
         GamePrefabs.Wire(m);
 
         // What refers to prefabs: the research nodes, the infuser's monster cards, the icons.
         Research(m);
         InfuserMonsters(m);
-        m.partyManager.adventurersIcons = Sprites("AdventurerIcon", m.partyManager.adventurersPrefabs?.Count ?? 0);
+        m.partyManager.adventurersIcons = Make.Sprites("AdventurerIcon", m.partyManager.adventurersPrefabs.Count);
     }
 
     // ---- managers' values and the lists the scripts index (empty lists start empty anyway) ----
@@ -120,34 +120,34 @@ public static class GameScene
         (s.currentEssence, s.maxEssence, s.currentSouls, s.maxSouls, s.currentGold, s.maxGold) = (200, 500, 20, 50, 100, 500);
         (s.essencePerKill, s.soulPerKill, s.goldPerKill) = (5, 1, 2);
 
-        m.monstersManager.monstersIcons = Sprites("MonsterIcon", m.monstersManager.monstersDictionary.Count);
-        m.trapsManager.trapsIcons = Sprites("TrapIcon", 3);
-        m.buildingsManager.buildingsIcon = Sprites("BuildingIcon", 8);
+        m.monstersManager.monstersIcons = Make.Sprites("MonsterIcon", m.monstersManager.monstersDictionary.Count);
+        m.trapsManager.trapsIcons = Make.Sprites("TrapIcon", 3);
+        m.buildingsManager.buildingsIcon = Make.Sprites("BuildingIcon", 8);
         // Sprite 0 for the plain chest, one more per treasure research node (IncreaseMaxGold uses
         // cost - 1, and those nodes cost 2, 3, 4).
-        m.treasureChestManager.treasureChestSprites = Sprites("TreasureChest", 4);
-        m.statusEffectManager.statusEffectSprites = Sprites("StatusEffect", System.Enum.GetValues(typeof(StatusEffectManager.StatusEffectValues)).Length);
+        m.treasureChestManager.treasureChestSprites = Make.Sprites("TreasureChest", 4);
+        m.statusEffectManager.statusEffectSprites = Make.Sprites("StatusEffect", System.Enum.GetValues(typeof(StatusEffectManager.StatusEffectValues)).Length);
         m.pathsManager.dungeonEntrances = new List<Entrance>();
         m.pathsManager.dungeonEntrancesOpened = new List<Entrance>();
 
         // One sprite per dungeon rank F..S.
         MapManager map = m.mapManager;
-        map.wallSprites = Sprites("Wall", 7);
-        map.wallCornerSprites = Sprites("WallCorner", 7);
-        map.floorSprites = Sprites("Floor", 7);
-        map.closedEntranceSprites = Sprites("ClosedEntrance", 7);
-        map.openedEntranceSprites = Sprites("OpenedEntrance", 7);
+        map.wallSprites = Make.Sprites("Wall", 7);
+        map.wallCornerSprites = Make.Sprites("WallCorner", 7);
+        map.floorSprites = Make.Sprites("Floor", 7);
+        map.closedEntranceSprites = Make.Sprites("ClosedEntrance", 7);
+        map.openedEntranceSprites = Make.Sprites("OpenedEntrance", 7);
     }
 
     // fxList covers every index the scripts play, Sound's constants (63..66) included.
     static void SoundLists(SoundManager sound)
     {
-        sound.musicSource = Add<AudioSource>("MusicSource", sound.transform);
-        sound.fxSource = Add<AudioSource>("FxSource", sound.transform);
-        sound.fxList = Clips("Fx", global::Sound.TROLL_SPIT + 1);
-        sound.musicList = Clips("Music", 2); // 0 the merchant, 1 the raid map
-        sound.buildMusicList = Clips("BuildMusic", 3);
-        sound.battleMusicList = Clips("BattleMusic", 3);
+        sound.musicSource = Make.Add<AudioSource>("MusicSource", sound.transform);
+        sound.fxSource = Make.Add<AudioSource>("FxSource", sound.transform);
+        sound.fxList = Make.Clips("Fx", Sound.TROLL_SPIT + 1);
+        sound.musicList = Make.Clips("Music", 2); // 0 the merchant, 1 the raid map
+        sound.buildMusicList = Make.Clips("BuildMusic", 3);
+        sound.battleMusicList = Make.Clips("BattleMusic", 3);
     }
 
     // ---- the dungeon: tiles, expansions, entrances, crow-nest tiles, walls ----
@@ -157,14 +157,14 @@ public static class GameScene
         // The dungeon sits one cell west of the world origin, so the doors' cell is centred on
         // x 15: the boss's stop before its dialog (x 16, AStarScriptBoss) and the cutscene camera
         // (x 15.5, PartyManager) are at the door, outside the entrance tiles (x 9.4..13.1).
-        GameObject dungeon = Obj("Dungeon");
+        GameObject dungeon = Make.Object("Dungeon");
         dungeon.transform.position = new Vector3(-Cell, 0, 0);
         m.surface = dungeon.AddComponent<NavMeshSurface>();
-        m.tilesHolder = Obj("Tiles", dungeon.transform);
-        Expansion expansion = Add<Expansion>("Expansions", dungeon.transform, false);
+        m.tilesHolder = Make.Object("Tiles", dungeon.transform);
+        Expansion expansion = Make.Add<Expansion>("Expansions", dungeon.transform, false);
         expansion.availableExpansions = new List<Tile>();
         expansion.tilesPricesList = new List<TilePrice>();
-        expansion.tilesPricesCanvasGroup = Add<CanvasGroup>("Prices", expansion.transform);
+        expansion.tilesPricesCanvasGroup = Make.Add<CanvasGroup>("Prices", expansion.transform);
         expansion.tilesPricesCanvasGroup.alpha = 0;
         expansion.colCount = LastCol - FirstCol + 1;
         m.dungeonExpansion = expansion;
@@ -184,7 +184,7 @@ public static class GameScene
                 else
                 {
                     expansion.availableExpansions.Add(tile);
-                    TilePrice price = Add<TilePrice>("Price_r" + row.ToString("00") + "_c" + col.ToString("00"), expansion.tilesPricesCanvasGroup.transform, false);
+                    TilePrice price = Make.Add<TilePrice>("Price_r" + row.ToString("00") + "_c" + col.ToString("00"), expansion.tilesPricesCanvasGroup.transform, false);
                     expansion.tilesPricesList.Add(price);
                 }
             }
@@ -197,32 +197,32 @@ public static class GameScene
         for (int i = 0; i < entranceRows.Length; i++)
         {
             bool open = i == 0;
-            Entrance entrance = Add<Entrance>("Entrance_" + i, dungeon.transform);
+            Entrance entrance = Make.Add<Entrance>("Entrance_" + i, dungeon.transform);
             entrance.transform.localPosition = Grid(entranceRows[i], LastCol);
             entrance.entranceTile = grid[(entranceRows[i], LastCol)];
             entrance.entranceTile.entranceTile = open;
             entrance.agent = entrance.gameObject.AddComponent<NavMeshAgent>();
             entrance.agent.enabled = open;
-            entrance.dungeonDoor = Add<SpriteRenderer>("Door", entrance.transform);
+            entrance.dungeonDoor = Make.Add<SpriteRenderer>("Door", entrance.transform);
             entrance.dungeonDoor.transform.localPosition = new Vector3(Cell, 0, 0);
             entrance.dungeonDoor.sprite = open ? map.openedEntranceSprites[0] : map.closedEntranceSprites[0];
-            entrance.dungeonDoorFloor = Add<SpriteRenderer>("DoorFloor", entrance.dungeonDoor.transform, open);
+            entrance.dungeonDoorFloor = Make.Add<SpriteRenderer>("DoorFloor", entrance.dungeonDoor.transform, open);
             entrance.dungeonDoorFloor.sprite = map.floorSprites[0];
-            entrance.entrancePath = Obj("EntrancePath", entrance.dungeonDoor.transform, open);
-            entrance.navs = new List<GameObject> { Obj("Nav", entrance.dungeonDoor.transform, open) };
-            entrance.startSpawn = Obj("Spawn", entrance.transform).transform;
+            entrance.entrancePath = Make.Object("EntrancePath", entrance.dungeonDoor.transform, open);
+            entrance.navs = new List<GameObject> { Make.Object("Nav", entrance.dungeonDoor.transform, open) };
+            entrance.startSpawn = Make.Object("Spawn", entrance.transform).transform;
             entrance.startSpawn.localPosition = new Vector3(2 * Cell, 0, 0);
             paths.dungeonEntrances.Add(entrance);
             if (open) paths.dungeonEntrancesOpened.Add(entrance);
         }
-        paths.dungeonExit = Obj("DungeonExit", dungeon.transform).transform;
+        paths.dungeonExit = Make.Object("DungeonExit", dungeon.transform).transform;
         paths.dungeonExit.localPosition = Grid(entranceRows[0], LastCol + 2);
 
         // Crow-nest tiles, one beside each door (rows -10, -11, -12 name them to the save and to
         // crowNestsInfosList), shown only while a crow nest is being placed.
         BuildingsManager buildings = m.buildingsManager;
         buildings.crowNestsTiles = new List<Tile>();
-        Transform nests = Obj("CrowNestTiles", dungeon.transform, false).transform;
+        Transform nests = Make.Object("CrowNestTiles", dungeon.transform, false).transform;
         for (int i = 0; i < entranceRows.Length; i++)
         {
             Tile tile = NewTile("CrowNestTile_" + i, nests, Grid(entranceRows[i] - 1, LastCol + 1), true);
@@ -237,27 +237,27 @@ public static class GameScene
         map.wallsCornersSpriteRenderers = new List<SpriteRenderer>();
         float north = Grid(FirstRow, 0).z + Cell, south = Grid(LastRow, 0).z - Cell;
         float west = Grid(0, FirstCol).x - Cell, east = Grid(0, LastCol).x + Cell;
-        Transform walls = Obj("Walls", dungeon.transform).transform;
+        Transform walls = Make.Object("Walls", dungeon.transform).transform;
         foreach (var (name, x, z) in new[] { ("North", 0f, north), ("South", 0f, south), ("West", west, 0f), ("East", east, 0f) })
         {
-            SpriteRenderer wall = Add<SpriteRenderer>("Wall_" + name, walls);
+            SpriteRenderer wall = Make.Add<SpriteRenderer>("Wall_" + name, walls);
             wall.transform.localPosition = new Vector3(x, 0, z);
             wall.sprite = map.wallSprites[0];
             map.wallsSpriteRenderers.Add(wall);
         }
         foreach (var (name, x, z) in new[] { ("NW", west, north), ("NE", east, north), ("SW", west, south), ("SE", east, south) })
         {
-            SpriteRenderer corner = Add<SpriteRenderer>("WallCorner_" + name, walls);
+            SpriteRenderer corner = Make.Add<SpriteRenderer>("WallCorner_" + name, walls);
             corner.transform.localPosition = new Vector3(x, 0, z);
             corner.sprite = map.wallCornerSprites[0];
             map.wallsCornersSpriteRenderers.Add(corner);
         }
 
         // The box selection: a ground sprite with a trigger box, off until the mouse is pressed.
-        m.multipleSelection = Add<MultipleSelection>("MultipleSelection", dungeon.transform, false);
+        m.multipleSelection = Make.Add<MultipleSelection>("MultipleSelection", dungeon.transform, false);
         m.multipleSelection.transform.rotation = Quaternion.Euler(90, 0, 0);
         m.multipleSelection.spriteRenderer = m.multipleSelection.gameObject.AddComponent<SpriteRenderer>();
-        m.multipleSelection.mainCollider = Box(m.multipleSelection.gameObject, Vector3.zero);
+        m.multipleSelection.mainCollider = Make.Box(m.multipleSelection.gameObject, Vector3.zero, true);
         m.multipleSelection.mainCollider.enabled = false;
         m.multipleSelection.gameObject.layer = Program.SelectionBox;
         return dungeon.transform;
@@ -265,12 +265,12 @@ public static class GameScene
 
     static Tile NewTile(string name, Transform parent, Vector3 position, bool shown)
     {
-        Tile tile = Add<Tile>(name, parent);
+        Tile tile = Make.Add<Tile>(name, parent);
         tile.transform.localPosition = position;
         tile.gameObject.tag = "Tile";
         tile.gameObject.layer = LayerMask.NameToLayer(shown ? "Default" : "Ignore Raycast");
-        tile.mainCollider = Box(tile.gameObject, new Vector3(Cell, 1, Cell));
-        tile.border = Add<SpriteRenderer>("Border", tile.transform);
+        tile.mainCollider = Make.Box(tile.gameObject, new Vector3(Cell, 1, Cell), true);
+        tile.border = Make.Add<SpriteRenderer>("Border", tile.transform);
         tile.border.transform.localRotation = Quaternion.Euler(90, 0, 0);
         tile.border.color = shown ? Color.white : new Color(1, 1, 1, 0);
         return tile;
@@ -291,31 +291,31 @@ public static class GameScene
         (s.soulsText, s.soulsFill) = Resource("Souls", m.resources, s.currentSouls, s.maxSouls);
         (s.goldText, s.goldFill) = Resource("Gold", m.resources, s.currentGold, s.maxGold);
         s.magicStonesText = Label("MagicStones", m.resources, s.currentMagicStones.ToString());
-        s.threatFill = Add<Image>("Threat", m.resources);
+        s.threatFill = Make.Add<Image>("Threat", m.resources);
         s.threatFill.fillAmount = 0;
         s.rankText = Label("Rank", m.resources, s.dungeonRank.ToString());
 
         m.currentDayText = Label("DayBanner", ui, "", false);
         m.currentDayUIText = Label("Day", ui, "DAY 0");
         m.gameSpeeds = new List<Button> { NewButton("Speed_1", ui), NewButton("Speed_2", ui), NewButton("Speed_3", ui) };
-        m.mouseIcon = Add<Image>("MouseIcon", ui, false);
-        m.objetive = Add<CanvasGroup>("Objective", ui, false);
+        m.mouseIcon = Make.Add<Image>("MouseIcon", ui, false);
+        m.objetive = Make.Add<CanvasGroup>("Objective", ui, false);
 
-        Console console = Add<Console>("Console", ui);
+        Console console = Make.Add<Console>("Console", ui);
         console.content = Rect("Content", console.transform);
         console.layout = console.gameObject.AddComponent<VerticalLayoutAnimated>();
         console.layout.spacing = 4;
         m.console = console;
 
-        OptionsManager options = Add<OptionsManager>("Options", ui);
-        options.pause = Add<CanvasGroup>("Pause", options.transform, false);
-        options.musicSlider = Add<Slider>("MusicSlider", options.pause.transform);
-        options.soundSlider = Add<Slider>("SoundSlider", options.pause.transform);
+        OptionsManager options = Make.Add<OptionsManager>("Options", ui);
+        options.pause = Make.Add<CanvasGroup>("Pause", options.transform, false);
+        options.musicSlider = Make.Add<Slider>("MusicSlider", options.pause.transform);
+        options.soundSlider = Make.Add<Slider>("SoundSlider", options.pause.transform);
         m.optionsManager = options;
 
-        m.gameOverHolder = Add<GameOver>("GameOver", ui, false);
-        m.gameOverHolder.loadLastDayCanvasGroup = Add<CanvasGroup>("LoadLastDay", m.gameOverHolder.transform);
-        m.gameOverHolder.mainMenuCanvasGroup = Add<CanvasGroup>("MainMenu", m.gameOverHolder.transform);
+        m.gameOverHolder = Make.Add<GameOver>("GameOver", ui, false);
+        m.gameOverHolder.loadLastDayCanvasGroup = Make.Add<CanvasGroup>("LoadLastDay", m.gameOverHolder.transform);
+        m.gameOverHolder.mainMenuCanvasGroup = Make.Add<CanvasGroup>("MainMenu", m.gameOverHolder.transform);
         foreach (CanvasGroup group in new[] { m.gameOverHolder.loadLastDayCanvasGroup, m.gameOverHolder.mainMenuCanvasGroup })
         {
             group.alpha = 0;
@@ -323,29 +323,29 @@ public static class GameScene
         }
 
         // The rank-up screen and its notes for ranks E, D, C, B (DungeonRankUp.ShowInfo).
-        m.dungeonRankUp = Add<DungeonRankUp>("DungeonRankUp", ui, false);
+        m.dungeonRankUp = Make.Add<DungeonRankUp>("DungeonRankUp", ui, false);
         m.dungeonRankUp.animationRect = Rect("Animation", m.dungeonRankUp.transform);
         m.dungeonRankUp.animationHolder = m.dungeonRankUp.animationRect.gameObject;
-        m.dungeonRankUp.infoHolder = Obj("Info", m.dungeonRankUp.transform, false);
+        m.dungeonRankUp.infoHolder = Make.Object("Info", m.dungeonRankUp.transform, false);
         m.dungeonRankUp.infos = new List<DungeonRankUpInfos>();
         foreach (Ranks rank in new[] { Ranks.E, Ranks.D, Ranks.C, Ranks.B })
         {
-            DungeonRankUpInfos info = Add<DungeonRankUpInfos>("Rank" + rank, m.dungeonRankUp.infoHolder.transform, false);
-            info.canvasGroup = new List<CanvasGroup> { Add<CanvasGroup>("Unlock_0", info.transform), Add<CanvasGroup>("Unlock_1", info.transform) };
+            DungeonRankUpInfos info = Make.Add<DungeonRankUpInfos>("Rank" + rank, m.dungeonRankUp.infoHolder.transform, false);
+            info.canvasGroup = new List<CanvasGroup> { Make.Add<CanvasGroup>("Unlock_0", info.transform), Make.Add<CanvasGroup>("Unlock_1", info.transform) };
             m.dungeonRankUp.infos.Add(info);
         }
 
-        m.partyManager.bossDialog = Add<BossDialog>("BossDialog", ui, false);
-        m.partyManager.newHeroWhiteFlash = Add<Image>("WhiteFlash", ui, false);
+        m.partyManager.bossDialog = Make.Add<BossDialog>("BossDialog", ui, false);
+        m.partyManager.newHeroWhiteFlash = Make.Add<Image>("WhiteFlash", ui, false);
 
         // Shown until SaveManager.LoadGame has run.
-        m.saveManager.canvasGroup = Add<CanvasGroup>("LoadingOverlay", ui);
+        m.saveManager.canvasGroup = Make.Add<CanvasGroup>("LoadingOverlay", ui);
     }
 
     static (Text, Image) Resource(string name, Transform parent, int current, int max)
     {
         Text text = Label(name, parent, current.ToString());
-        Image fill = Add<Image>(name + "Fill", parent);
+        Image fill = Make.Add<Image>(name + "Fill", parent);
         fill.fillAmount = (float)current / max;
         return (text, fill);
     }
@@ -357,15 +357,15 @@ public static class GameScene
         RectTransform buttons = Rect("EditorButtons", ui, false);
         foreach (string name in new[] { "OpenEditor", "StartDay", "ManageSkills" }) NewButton(name, buttons);
 
-        Editor editor = Add<Editor>("Editor", ui, false);
+        Editor editor = Make.Add<Editor>("Editor", ui, false);
         editor.rectTransform = (RectTransform)editor.transform;
         editor.buttons = buttons;
         editor.editorBg = Rect("Background", editor.transform);
         editor.sideButtons = Rect("SideButtons", editor.transform);
         editor.backToTabs = NewButton("BackToTabs", editor.transform, false);
         editor.close = NewButton("CloseEditor", editor.transform);
-        editor.tabsHolder = Obj("Tabs", editor.transform);
-        editor.back = Add<Cancel>("Cancel", ui, false);
+        editor.tabsHolder = Make.Object("Tabs", editor.transform);
+        editor.back = Make.Add<Cancel>("Cancel", ui, false);
         editor.back.rectTransform = (RectTransform)editor.back.transform;
         editor.tabsContent = new List<GameObject>();
         m.editor = editor;
@@ -382,7 +382,7 @@ public static class GameScene
         // from the start, the others unlock with the rank.
         Transform monstersTab = Tab(editor, "Monsters");
         editor.monstersTab = (RectTransform)monstersTab;
-        Transform content = Obj("Content", Obj("Viewport", monstersTab).transform).transform;
+        Transform content = Make.Object("Content", Make.Object("Viewport", monstersTab).transform).transform;
         m.monstersManager.monstersEditor = m.monstersManager.monstersDictionary.OrderBy(p => p.Value)
             .Select(p => NewButton("Monster_" + p.Key, content, p.Value < 3).gameObject).ToList();
 
@@ -398,7 +398,7 @@ public static class GameScene
 
     static Transform Tab(Editor editor, string name)
     {
-        GameObject tab = Obj("Tab_" + name, editor.transform, false);
+        GameObject tab = Make.Object("Tab_" + name, editor.transform, false);
         editor.tabsContent.Add(tab);
         return tab.transform;
     }
@@ -437,7 +437,7 @@ public static class GameScene
         BuildingsInfo building = Panel<BuildingsInfo>("BuildingInfo", ui);
         building.canvasGroup = building.GetComponent<CanvasGroup>();
         building.buttonsCost = Costs(building.transform);
-        building.buff = Label("Buff", Obj("BuffHolder", building.transform).transform);
+        building.buff = Label("Buff", Make.Object("BuffHolder", building.transform).transform);
         m.buildingsManager.buildingInfo = building;
 
         TransmutatorInfo transmutator = Panel<TransmutatorInfo>("TransmutatorInfo", ui);
@@ -449,7 +449,7 @@ public static class GameScene
         // and the 8 elements in MagicElements order (elementsList[element - 1]).
         MagicInfuserInfo infuser = Panel<MagicInfuserInfo>("MagicInfuserInfo", ui);
         infuser.canvasGroup = infuser.GetComponent<CanvasGroup>();
-        infuser.monstersSnap = Add<MonstersScrollSnap>("Monsters", infuser.transform);
+        infuser.monstersSnap = Make.Add<MonstersScrollSnap>("Monsters", infuser.transform);
         infuser.monstersSnap.magicInfuserInfo = infuser;
         infuser.monstersSnap.scrollRect = infuser.monstersSnap.gameObject.AddComponent<ScrollRect>();
         infuser.monstersSnap.scrollRect.content = Rect("Content", infuser.monstersSnap.transform);
@@ -458,7 +458,7 @@ public static class GameScene
         for (int i = 1; i <= 8; i++)
         {
             var name = (Manager.MagicElements)i;
-            MagicInfuserElement element = Add<MagicInfuserElement>("Element_" + name, infuser.transform);
+            MagicInfuserElement element = Make.Add<MagicInfuserElement>("Element_" + name, infuser.transform);
             element.rectTransform = (RectTransform)element.transform;
             element.rectTransform.anchoredPosition = new Vector2(-105 + 30 * (i - 1), -60);
             element.elementName = name;
@@ -473,7 +473,7 @@ public static class GameScene
         m.buildingsManager.crowNestsInfosList = new List<CrowNestInfo>();
         for (int i = 0; i < entranceRows.Length; i++)
         {
-            CrowNestInfo info = Add<CrowNestInfo>("CrowNestInfo_" + i, m.canvasCamera.transform, false);
+            CrowNestInfo info = Make.Add<CrowNestInfo>("CrowNestInfo_" + i, m.canvasCamera.transform, false);
             info.transform.position = m.buildingsManager.crowNestsTiles[i].transform.position + new Vector3(0, 1, Cell / 2);
             info.entrance = m.pathsManager.dungeonEntrances[i];
             info.rectTransform = (RectTransform)info.transform;
@@ -481,9 +481,9 @@ public static class GameScene
             info.adventurersMagicText = new List<Text>();
             for (int e = 1; e <= 8; e++)
             {
-                GameObject magic = Obj("Magic_" + (Manager.MagicElements)e, info.transform, false);
+                GameObject magic = Make.Object("Magic_" + (Manager.MagicElements)e, info.transform, false);
                 info.adventurersMagic.Add(magic);
-                info.adventurersMagicText.Add(Label("CountText", Obj("Count", magic.transform).transform, "0"));
+                info.adventurersMagicText.Add(Label("CountText", Make.Object("Count", magic.transform).transform, "0"));
             }
             m.buildingsManager.crowNestsInfosList.Add(info);
         }
@@ -491,33 +491,33 @@ public static class GameScene
 
     static ButtonsCost Costs(Transform panel)
     {
-        return Add<ButtonsCost>("Costs", panel, false);
+        return Make.Add<ButtonsCost>("Costs", panel, false);
     }
 
     // ---- skills bar: one button per SkillsManager.Skills, 0..2 unlocked with the first monsters ----
 
     static void Skills(Manager m, Transform ui, Transform dungeon)
     {
-        SkillsManager skills = Add<SkillsManager>("SkillsManager", ui);
+        SkillsManager skills = Make.Add<SkillsManager>("SkillsManager", ui);
         // The target area on the ground: a trigger box, off until a skill is cast.
-        skills.skillSelection = Add<SkillSelection>("SkillSelection", dungeon, false);
+        skills.skillSelection = Make.Add<SkillSelection>("SkillSelection", dungeon, false);
         skills.skillSelection.spriteRenderer = skills.skillSelection.gameObject.AddComponent<SpriteRenderer>();
-        skills.skillSelection.mainCollider = Box(skills.skillSelection.gameObject, new Vector3(2 * Cell, 2, 2 * Cell));
+        skills.skillSelection.mainCollider = Make.Box(skills.skillSelection.gameObject, new Vector3(2 * Cell, 2, 2 * Cell), true);
         skills.skillSelection.mainCollider.enabled = false;
         skills.skillsHolder = Rect("Skills", skills.transform, false);
         skills.bg = Rect("Background", skills.skillsHolder);
-        skills.descriptionHolder = Obj("Description", skills.transform, false);
+        skills.descriptionHolder = Make.Object("Description", skills.transform, false);
         skills.description = Label("DescriptionText", skills.descriptionHolder.transform);
-        skills.close = Obj("CloseSkills", skills.transform, false);
+        skills.close = Make.Object("CloseSkills", skills.transform, false);
         skills.skillsList = new List<Skill>();
         foreach (SkillsManager.Skills kind in System.Enum.GetValues(typeof(SkillsManager.Skills)))
         {
             bool unlocked = (int)kind < 3;
-            Skill skill = Add<Skill>("Skill_" + kind, skills.skillsHolder, unlocked);
+            Skill skill = Make.Add<Skill>("Skill_" + kind, skills.skillsHolder, unlocked);
             skill.unlocked = unlocked;
-            skill.cooldownAlpha = Add<Image>("CooldownAlpha", skill.transform, false);
-            skill.checkmark = Obj("Checkmark", skill.transform, false);
-            skill.cost = Obj("Cost", skill.transform, false);
+            skill.cooldownAlpha = Make.Add<Image>("CooldownAlpha", skill.transform, false);
+            skill.checkmark = Make.Object("Checkmark", skill.transform, false);
+            skill.cost = Make.Object("Cost", skill.transform, false);
             skill.costText = Label("CostText", skill.cost.transform);
             skills.skillsList.Add(skill);
         }
@@ -528,19 +528,19 @@ public static class GameScene
 
     static void Tutorial(Manager m, Transform ui)
     {
-        TutorialManager tutorial = Add<TutorialManager>("TutorialManager", ui);
-        tutorial.tutorialHolder = Obj("Tutorial", tutorial.transform);
+        TutorialManager tutorial = Make.Add<TutorialManager>("TutorialManager", ui);
+        tutorial.tutorialHolder = Make.Object("Tutorial", tutorial.transform);
         tutorial.canvasGroup = tutorial.tutorialHolder.AddComponent<CanvasGroup>();
-        tutorial.tutorialToggle = Add<Toggle>("TutorialToggle", m.optionsManager.pause.transform);
+        tutorial.tutorialToggle = Make.Add<Toggle>("TutorialToggle", m.optionsManager.pause.transform);
         tutorial.tasks = new List<TutorialTask>();
         for (int i = 0; i < taskObjectives.Length; i++)
         {
-            TutorialTask task = Add<TutorialTask>("Task_" + (TutorialManager.Tasks)i, tutorial.tutorialHolder.transform, i == 0);
-            task.objectives = Add<CanvasGroup>("Objectives", task.transform);
-            task.information = Add<CanvasGroup>("Information", task.transform);
+            TutorialTask task = Make.Add<TutorialTask>("Task_" + (TutorialManager.Tasks)i, tutorial.tutorialHolder.transform, i == 0);
+            task.objectives = Make.Add<CanvasGroup>("Objectives", task.transform);
+            task.information = Make.Add<CanvasGroup>("Information", task.transform);
             task.information.alpha = taskObjectives[i] == 0 ? 1 : 0;
             task.objectivesChecks = new List<Image>();
-            for (int j = 0; j < taskObjectives[i]; j++) task.objectivesChecks.Add(Add<Image>("Check_" + j, task.objectives.transform));
+            for (int j = 0; j < taskObjectives[i]; j++) task.objectivesChecks.Add(Make.Add<Image>("Check_" + j, task.objectives.transform));
             tutorial.tasks.Add(task);
         }
         m.tutorialManager = tutorial;
@@ -550,16 +550,16 @@ public static class GameScene
 
     static void RaidMap(Manager m, Transform ui)
     {
-        Raids raids = Add<Raids>("Raids", ui, false);
-        raids.raidPartySprites = Sprites("RaidParty", 2); // 0 travelling, 1 back with the loot
-        raids.attackKingdomPopup = Add<CanvasGroup>("AttackKingdom", raids.transform, false);
+        Raids raids = Make.Add<Raids>("Raids", ui, false);
+        raids.raidPartySprites = Make.Sprites("RaidParty", 2); // 0 travelling, 1 back with the loot
+        raids.attackKingdomPopup = Make.Add<CanvasGroup>("AttackKingdom", raids.transform, false);
 
-        VillageInfo villageInfo = Add<VillageInfo>("VillageInfo", raids.transform, false);
+        VillageInfo villageInfo = Make.Add<VillageInfo>("VillageInfo", raids.transform, false);
         raids.villageInfo = villageInfo;
         raids.raidersList = new List<Raider>();
         for (int i = 0; i < raiders.Length; i++)
         {
-            Raider raider = Add<Raider>("Raider_" + i, villageInfo.transform);
+            Raider raider = Make.Add<Raider>("Raider_" + i, villageInfo.transform);
             (raider.raiderCost, raider.raiderPower) = (raiders[i].cost, raiders[i].power);
             raider.raiderCountText = Label("Count", raider.transform, "0");
             raids.raidersList.Add(raider);
@@ -577,7 +577,7 @@ public static class GameScene
         for (int v = 0; v < villages.Length; v++)
         {
             var row = villages[v];
-            Village village = Add<Village>("Village_" + v, map);
+            Village village = Make.Add<Village>("Village_" + v, map);
             Vector3 place = new Vector3(-300 + 250 * v, 300 - 150 * v, 0);
             village.transform.localPosition = place;
             village.villageIndex = v;
@@ -586,9 +586,9 @@ public static class GameScene
             (village.villageGoldLootMin, village.villageGoldLootMax) = (row.goldMin, row.goldMax);
             (village.villageMagicStonesLootMin, village.villageMagicStonesLootMax) = (row.stonesMin, row.stonesMax);
             village.raidersCount = raiders.Select(r => 0).ToList();
-            village.attackIcon = Add<Image>("AttackIcon", village.transform, false);
+            village.attackIcon = Make.Add<Image>("AttackIcon", village.transform, false);
 
-            RaidParty party = Add<RaidParty>("RaidParty_" + v, map, false);
+            RaidParty party = Make.Add<RaidParty>("RaidParty_" + v, map, false);
             party.village = village;
             party.icon = party.gameObject.AddComponent<Image>();
             party.currentTravelPath = home;
@@ -605,7 +605,7 @@ public static class GameScene
 
     static RaidTravelPath NewStop(string name, Transform map, Vector3 position)
     {
-        RaidTravelPath stop = Add<RaidTravelPath>(name, map);
+        RaidTravelPath stop = Make.Add<RaidTravelPath>(name, map);
         stop.transform.localPosition = position;
         return stop;
     }
@@ -614,15 +614,15 @@ public static class GameScene
 
     static void Merchant(Manager m, Transform ui, Transform dungeon)
     {
-        TravelingMerchant merchant = Add<TravelingMerchant>("TravelingMerchant", dungeon, false);
+        TravelingMerchant merchant = Make.Add<TravelingMerchant>("TravelingMerchant", dungeon, false);
         merchant.transform.localPosition = Grid(LastRow, LastCol + 1);
-        Box(merchant.gameObject, new Vector3(Cell, 1, Cell)).isTrigger = true;
+        Make.Box(merchant.gameObject, new Vector3(Cell, 1, Cell), true);
         (merchant.essenceCost, merchant.soulsCost, merchant.magicStonesCost) = (1, 5, 25);
-        Add<TravelingMerchantHorse>("Horse", merchant.transform);
+        Make.Add<TravelingMerchantHorse>("Horse", merchant.transform);
 
-        TravelingMerchantInfo info = Add<TravelingMerchantInfo>("TravelingMerchantInfo", ui, false);
-        info.infoHolder = Obj("Shop", info.transform, false);
-        info.dialog = Add<TravelingMerchantDialog>("MerchantDialog", info.transform, false);
+        TravelingMerchantInfo info = Make.Add<TravelingMerchantInfo>("TravelingMerchantInfo", ui, false);
+        info.infoHolder = Make.Object("Shop", info.transform, false);
+        info.dialog = Make.Add<TravelingMerchantDialog>("MerchantDialog", info.transform, false);
         merchant.info = info;
         m.travelingMerchant = merchant;
     }
@@ -631,10 +631,10 @@ public static class GameScene
 
     static void Research(Manager m)
     {
-        ResearchTree tree = Add<ResearchTree>("ResearchTree", null, false);
+        ResearchTree tree = Make.Add<ResearchTree>("ResearchTree", null, false);
         tree.canvas = tree.gameObject.AddComponent<Canvas>();
-        tree.overlay = Obj("ResearchOverlay", null, false);
-        MiddleClickScrollRect scroll = Add<MiddleClickScrollRect>("Scroll", tree.transform);
+        tree.overlay = Make.Object("ResearchOverlay", null, false);
+        MiddleClickScrollRect scroll = Make.Add<MiddleClickScrollRect>("Scroll", tree.transform);
         scroll.content = Rect("Nodes", scroll.transform);
         tree.allNodes = new List<ResearchInfo>();
         m.researchTree = tree;
@@ -642,10 +642,10 @@ public static class GameScene
         // The nodes' order is the save's: keep it.
         ResearchInfo Node(string name, int cost, int quantity, Ranks rank, System.Action<ResearchInfo> effect = null, Entity evolution = null)
         {
-            ResearchInfo node = Add<ResearchInfo>("Research_" + name, scroll.content);
+            ResearchInfo node = Make.Add<ResearchInfo>("Research_" + name, scroll.content);
             (node.cost, node.quantity, node.rank, node.entityPrefab) = (cost, quantity, rank, evolution);
-            node.lockedOverlay = Obj("Locked", node.transform, rank > Ranks.F);
-            node.unlockedMark = Obj("Unlocked", node.transform, false);
+            node.lockedOverlay = Make.Object("Locked", node.transform, rank > Ranks.F);
+            node.unlockedMark = Make.Object("Unlocked", node.transform, false);
             if (effect != null) node.onUnlock.AddListener(() => effect(node));
             tree.allNodes.Add(node);
             return node;
@@ -701,9 +701,9 @@ public static class GameScene
     static void InfuserMonsters(Manager m)
     {
         MagicInfuserInfo infuser = m.magicInfuserInfo;
-        foreach (Monster prefab in m.monstersManager.monstersPrefabs ?? new List<Monster>())
+        foreach (Monster prefab in m.monstersManager.monstersPrefabs)
         {
-            MagicInfuserMonster card = Add<MagicInfuserMonster>("Infuse_" + prefab.name, infuser.monstersSnap.scrollRect.content);
+            MagicInfuserMonster card = Make.Add<MagicInfuserMonster>("Infuse_" + prefab.name, infuser.monstersSnap.scrollRect.content);
             card.monsterPrefab = prefab;
             infuser.monstersInfuserList.Add(card);
         }
@@ -711,61 +711,30 @@ public static class GameScene
 
     // ---- small helpers ----
 
-    static GameObject Obj(string name, Transform parent = null, bool active = true)
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.AttachTo(parent);
-        if (!active) go.SetActive(false);
-        return go;
-    }
-
-    static T Add<T>(string name, Transform parent = null, bool active = true) where T : Component
-    {
-        return Obj(name, parent, active).AddComponent<T>();
-    }
-
     static RectTransform Rect(string name, Transform parent, bool active = true)
     {
-        return (RectTransform)Obj(name, parent, active).transform;
+        return (RectTransform)Make.Object(name, parent, active).transform;
     }
 
     // A popup panel: hidden, with the CanvasGroup that Manager.ShowPopupAnimation fades on itself.
     static T Panel<T>(string name, Transform parent) where T : Component
     {
-        T panel = Add<T>(name, parent, false);
+        T panel = Make.Add<T>(name, parent, false);
         panel.gameObject.AddComponent<CanvasGroup>();
         return panel;
     }
 
     static Text Label(string name, Transform parent, string text = "", bool active = true)
     {
-        Text label = Add<Text>(name, parent, active);
+        Text label = Make.Add<Text>(name, parent, active);
         label.text = text;
         return label;
     }
 
     static Button NewButton(string name, Transform parent, bool active = true)
     {
-        Button button = Add<Button>(name, parent, active);
+        Button button = Make.Add<Button>(name, parent, active);
         button.gameObject.AddComponent<Image>();
         return button;
-    }
-
-    static BoxCollider Box(GameObject go, Vector3 size)
-    {
-        BoxCollider box = go.AddComponent<BoxCollider>();
-        box.size = size;
-        box.isTrigger = true;
-        return box;
-    }
-
-    static List<Sprite> Sprites(string name, int count)
-    {
-        return Enumerable.Range(0, count).Select(i => new Sprite { name = name + "_" + i }).ToList();
-    }
-
-    static List<AudioClip> Clips(string name, int count)
-    {
-        return Enumerable.Range(0, count).Select(i => new AudioClip { name = name + "_" + i }).ToList();
     }
 }

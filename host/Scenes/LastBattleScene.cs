@@ -35,7 +35,7 @@ public static class LastBattleScene
     {
         PartyManager partyManager = Manager.instance.partyManager;
 
-        Camera camera = global::Build.Add<Camera>("Main Camera");
+        Camera camera = Make.Add<Camera>("Main Camera");
         camera.orthographicSize = 7;
         camera.transform.position = new Vector3(0, 20, 0);
         camera.transform.rotation = Quaternion.Euler(90, 0, 0);
@@ -43,26 +43,26 @@ public static class LastBattleScene
         cameraScript.thisCamera = camera;
 
         // The battle's music and sounds play on the SoundManager carried over from the Game.
-        LastBattleManager battle = global::Build.Add<LastBattleManager>("LastBattleManager");
+        LastBattleManager battle = Make.Add<LastBattleManager>("LastBattleManager");
         battle.mainCamera = cameraScript;
         battle.soundManager = Manager.instance.soundManager;
-        GameObject canvas = global::Build.Object("Canvas");
+        GameObject canvas = Make.Object("Canvas");
         canvas.AddComponent<Canvas>();
-        battle.bg = global::Build.Add<UnityEngine.UI.Image>("Background", canvas.transform);
-        battle.wallHealthBar = global::Build.Add<HealthBar>("WallHealthBar");
-        battle.wallHealthBar.healthBar = global::Build.Object("Fill", battle.wallHealthBar.transform).transform;
+        battle.bg = Make.Add<UnityEngine.UI.Image>("Background", canvas.transform);
+        battle.wallHealthBar = Make.Add<HealthBar>("WallHealthBar");
+        battle.wallHealthBar.healthBar = Make.Object("Fill", battle.wallHealthBar.transform).transform;
 
-        battle.outsideHolder = global::Build.Object("Outside");
+        battle.outsideHolder = Make.Object("Outside");
         battle.outsideWall = MakeWall("OutsideWall", Wall.Location.Outside, OutsideWallX, OutsideWallHp, battle);
 
-        battle.cityHolder = global::Build.Object("City");
+        battle.cityHolder = Make.Object("City");
         battle.cityWall = MakeWall("CityWall", Wall.Location.City, CityWallX, CityWallHp, battle);
-        battle.cityAdventurersHolder = global::Build.Object("CityDefenders");
+        battle.cityAdventurersHolder = Make.Object("CityDefenders");
         battle.cityAdventurers = Defenders("City", cityDefenders, battle.cityAdventurersHolder, partyManager);
 
-        battle.castleYardHolder = global::Build.Object("CastleYard");
-        global::Build.Add<SpriteRenderer>("Castle", battle.castleYardHolder.transform).transform.position = new Vector3(58f, 0, 0);
-        battle.castleYardAdventurersHolder = global::Build.Object("CastleYardDefenders");
+        battle.castleYardHolder = Make.Object("CastleYard");
+        Make.Add<SpriteRenderer>("Castle", battle.castleYardHolder.transform).transform.position = new Vector3(58f, 0, 0);
+        battle.castleYardAdventurersHolder = Make.Object("CastleYardDefenders");
         battle.castleYardAdventurers = Defenders("CastleYard", castleYardDefenders, battle.castleYardAdventurersHolder, partyManager);
         battle.wallHealthBar.target = battle.outsideWall;
 
@@ -98,11 +98,11 @@ public static class LastBattleScene
         wall.location = location;
         Stats(wall, hp, 0, 0f);
         wall.healthBar = battle.wallHealthBar;
-        wall.gates = new List<GameObject> { global::Build.Object(name + "Gate", wall.transform) };
+        wall.gates = new List<GameObject> { Make.Object(name + "Gate", wall.transform) };
         wall.walls = new List<SpriteRenderer>();
         for (int i = 0; i < 2; i++)
         {
-            SpriteRenderer piece = global::Build.Add<SpriteRenderer>(name + "Piece_" + (i + 1), wall.transform);
+            SpriteRenderer piece = Make.Add<SpriteRenderer>(name + "Piece_" + (i + 1), wall.transform);
             piece.transform.localPosition = new Vector3(0, 0, i == 0 ? -3.5f : 3.5f);
             wall.walls.Add(piece);
         }
@@ -126,13 +126,10 @@ public static class LastBattleScene
     static ArcherArrowLastBattle ArrowPrefab()
     {
         if (arrowPrefab != null) return arrowPrefab;
-        arrowPrefab = global::Build.Prefab<ArcherArrowLastBattle>("ArcherArrowLastBattle");
+        arrowPrefab = Make.Prefab<ArcherArrowLastBattle>("ArcherArrowLastBattle");
         arrowPrefab.gameObject.tag = "AdventurerAttackProjectile";
         arrowPrefab.gameObject.layer = Program.AdventurerShots;
-        BoxCollider box = arrowPrefab.gameObject.AddComponent<BoxCollider>();
-        box.size = new Vector3(0.1f, 0.1f, 0.1f);
-        box.isTrigger = true;
-        arrowPrefab.mainCollider = box;
+        arrowPrefab.mainCollider = Make.Box(arrowPrefab.gameObject, new Vector3(0.1f, 0.1f, 0.1f), true);
         arrowPrefab.rgbd = arrowPrefab.gameObject.AddComponent<Rigidbody>();
         arrowPrefab.speed = archer.arrowSpeed;
         return arrowPrefab;
@@ -157,21 +154,21 @@ public static class LastBattleScene
     // An entity of the scene: its box (body and click area) and a sprite with its animator.
     static Entity Unit(System.Type type, string name, string typeName, int layer, string tag, Transform parent)
     {
-        Entity e = (Entity)global::Build.Object(name, parent).AddComponent(type);
+        Entity e = (Entity)Make.Object(name, parent).AddComponent(type);
         e.gameObject.layer = layer;
         e.gameObject.tag = tag;
         e.typeName = typeName;
         e.mainCollider = e.clickArea = e.gameObject.AddComponent<BoxCollider>();
-        e.spriteRenderer = global::Build.Add<SpriteRenderer>("Sprite", e.transform);
+        e.spriteRenderer = Make.Add<SpriteRenderer>("Sprite", e.transform);
         e.animator = e.spriteRenderer.gameObject.AddComponent<Animator>();
         return e;
     }
 
     static void HealthBar(Entity e)
     {
-        e.healthBar = global::Build.Add<HealthBar>("HealthBar", e.transform);
+        e.healthBar = Make.Add<HealthBar>("HealthBar", e.transform);
         e.healthBar.target = e;
-        e.healthBar.healthBar = global::Build.Object("Fill", e.healthBar.transform).transform;
+        e.healthBar.healthBar = Make.Object("Fill", e.healthBar.transform).transform;
     }
 
     static void Stats(Entity e, int hp, int damage, float cooldown)

@@ -6,11 +6,11 @@ public static class LoadingScene
 {
     public static void Build()
     {
-        global::Build.Add<Camera>("Main Camera");
-        GameObject canvas = global::Build.Object("Canvas");
+        Make.Add<Camera>("Main Camera");
+        GameObject canvas = Make.Object("Canvas");
         canvas.AddComponent<Canvas>();
-        LoadingManager loading = global::Build.Add<LoadingManager>("LoadingManager", canvas.transform);
-        loading.loadingFill = global::Build.Add<Image>("LoadingFill", loading.transform);
+        LoadingManager loading = Make.Add<LoadingManager>("LoadingManager", canvas.transform);
+        loading.loadingFill = Make.Add<Image>("LoadingFill", loading.transform);
         loading.loadingFill.fillAmount = 0;
     }
 }

@@ -95,8 +95,6 @@ namespace DG.Tweening
             timeScale = 1f;
         }
 
-        internal static int ActiveCount => tweens.Count;
-
         internal static void Register(Tween tween)
         {
             tweens.Add(tween);

@@ -12,7 +12,7 @@ namespace DG.Tweening
         {
             Vector3 from = default;
             return new Tweener(target, true, duration, () => from = target.position,
-                k => target.position = TweenMath.Lerp(from, endValue, k));
+                k => target.position = Vector3.LerpUnclamped(from, endValue, k));
         }
 
         public static Tween DOMoveX(this Transform target, float endValue, float duration, bool snapping = false)
@@ -30,7 +30,7 @@ namespace DG.Tweening
         {
             Vector3 from = default;
             return new Tweener(target, true, duration, () => from = target.localPosition,
-                k => target.localPosition = TweenMath.Lerp(from, endValue, k));
+                k => target.localPosition = Vector3.LerpUnclamped(from, endValue, k));
         }
 
         public static Tween DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
@@ -81,7 +81,7 @@ namespace DG.Tweening
             Vector3 applied = default;
             return new Tweener(target, true, duration, null, k =>
             {
-                Vector3 now = TweenMath.Scale(byValue, k);
+                Vector3 now = byValue * k;
                 Vector3 p = target.localPosition;
                 target.localPosition = new Vector3(p.x + now.x - applied.x, p.y + now.y - applied.y, p.z + now.z - applied.z);
                 applied = now;
@@ -92,7 +92,7 @@ namespace DG.Tweening
         {
             Vector3 from = default;
             return new Tweener(target, true, duration, () => from = target.localScale,
-                k => target.localScale = TweenMath.Lerp(from, endValue, k));
+                k => target.localScale = Vector3.LerpUnclamped(from, endValue, k));
         }
 
         public static Tween DOScale(this Transform target, float endValue, float duration)
@@ -120,7 +120,7 @@ namespace DG.Tweening
                         f *= elasticity;
                     }
                 }
-                target.localScale = TweenMath.Add(from, TweenMath.Scale(punch, f));
+                target.localScale = from + punch * f;
             });
             tween.plainTime = true;
             return tween;
@@ -168,7 +168,7 @@ namespace DG.Tweening
             {
                 float f = Math.Clamp(k, 0f, 1f) * (points.Length - 1);
                 int i = Math.Min((int)f, points.Length - 2);
-                transform.localPosition = TweenMath.Add(from, TweenMath.Lerp(points[i], points[i + 1], f - i));
+                transform.localPosition = from + Vector3.LerpUnclamped(points[i], points[i + 1], f - i);
             });
             tween.plainTime = true;
             return tween;
@@ -182,7 +182,7 @@ namespace DG.Tweening
         {
             Vector2 from = default;
             return new Tweener(target, true, duration, () => from = target.anchoredPosition,
-                k => target.anchoredPosition = TweenMath.Lerp(from, endValue, k));
+                k => target.anchoredPosition = Vector2.LerpUnclamped(from, endValue, k));
         }
 
         public static Tween DOAnchorPosX(this RectTransform target, float endValue, float duration, bool snapping = false)
@@ -211,14 +211,14 @@ namespace DG.Tweening
         {
             Vector2 from = default;
             return new Tweener(target, true, duration, () => from = target.sizeDelta,
-                k => target.sizeDelta = TweenMath.Lerp(from, endValue, k));
+                k => target.sizeDelta = Vector2.LerpUnclamped(from, endValue, k));
         }
 
         public static Tween DOColor(this Graphic target, Color endValue, float duration)
         {
             Color from = default;
             return new Tweener(target, true, duration, () => from = target.color,
-                k => target.color = TweenMath.Lerp(from, endValue, k));
+                k => target.color = Color.LerpUnclamped(from, endValue, k));
         }
 
         public static Tween DOFade(this Graphic target, float endValue, float duration)

@@ -273,21 +273,6 @@ namespace DG.Tweening
             return a + (b - a) * k;
         }
 
-        internal static Vector2 Lerp(Vector2 a, Vector2 b, float k)
-        {
-            return new Vector2(Lerp(a.x, b.x, k), Lerp(a.y, b.y, k));
-        }
-
-        internal static Vector3 Lerp(Vector3 a, Vector3 b, float k)
-        {
-            return new Vector3(Lerp(a.x, b.x, k), Lerp(a.y, b.y, k), Lerp(a.z, b.z, k));
-        }
-
-        internal static Color Lerp(Color a, Color b, float k)
-        {
-            return new Color(Lerp(a.r, b.r, k), Lerp(a.g, b.g, k), Lerp(a.b, b.b, k), Lerp(a.a, b.a, k));
-        }
-
         /// <summary>Component-wise lerp along the shorter arc, normalised.</summary>
         internal static Quaternion Lerp(Quaternion a, Quaternion b, float k)
         {
@@ -302,16 +287,6 @@ namespace DG.Tweening
                 return b;
             }
             return new Quaternion(x / length, y / length, z / length, w / length);
-        }
-
-        internal static Vector3 Add(Vector3 a, Vector3 b)
-        {
-            return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-        }
-
-        internal static Vector3 Scale(Vector3 v, float s)
-        {
-            return new Vector3(v.x * s, v.y * s, v.z * s);
         }
     }
 }

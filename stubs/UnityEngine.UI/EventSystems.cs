@@ -1,16 +1,14 @@
 // Stand-in for the Unity engine (UnityEngine.EventSystems): plain data holders written for this project.
 namespace UnityEngine.EventSystems
 {
-    // Exists without a scene; the pointer is over UI only when the host says so.
+    // Exists without a scene; nothing is drawn, so the pointer is never over UI.
     public class EventSystem
     {
-        internal bool pointerOverUI;
-
-        public static EventSystem current { get; internal set; } = new EventSystem();
+        public static EventSystem current { get; } = new EventSystem();
 
         public bool IsPointerOverGameObject()
         {
-            return pointerOverUI;
+            return false;
         }
     }
 
@@ -19,11 +17,10 @@ namespace UnityEngine.EventSystems
         public enum InputButton
         {
             Left = 0,
-            Right = 1,
             Middle = 2
         }
 
-        public PointerEventData(EventSystem eventSystem)
+        internal PointerEventData(EventSystem eventSystem)
         {
         }
 

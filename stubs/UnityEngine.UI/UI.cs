@@ -84,8 +84,6 @@ namespace UnityEngine.UI
 
     public class ScrollRect : MonoBehaviour
     {
-        internal bool dragging;
-
         public RectTransform content { get; set; }
 
         public Vector2 velocity { get; set; }
@@ -94,24 +92,19 @@ namespace UnityEngine.UI
 
         public float verticalNormalizedPosition { get; set; }
 
-        // Only the left button drags, as the scripts expect.
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left)
-            {
-                dragging = true;
-            }
         }
 
         public virtual void OnDrag(PointerEventData eventData)
         {
         }
 
+        // Only the left button drags, as the scripts expect: ending a left drag stops the scroll.
         public virtual void OnEndDrag(PointerEventData eventData)
         {
             if (eventData.button == PointerEventData.InputButton.Left)
             {
-                dragging = false;
                 velocity = Vector2.zero;
             }
         }

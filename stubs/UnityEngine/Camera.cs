@@ -19,12 +19,7 @@ namespace UnityEngine
         {
             float unit = 2 * orthographicSize / Screen.height;
             Vector3 d = world - transform.position;
-            return new Vector3(Screen.width / 2f + Dot(d, transform.right) / unit, Screen.height / 2f + Dot(d, transform.up) / unit, Dot(d, transform.forward));
-        }
-
-        private static float Dot(Vector3 a, Vector3 b)
-        {
-            return a.x * b.x + a.y * b.y + a.z * b.z;
+            return new Vector3(Screen.width / 2f + Vector3.Dot(d, transform.right) / unit, Screen.height / 2f + Vector3.Dot(d, transform.up) / unit, Vector3.Dot(d, transform.forward));
         }
 
         // The first enabled camera in an active object.

@@ -344,12 +344,6 @@ namespace UnityEngine
             return !b.destroyed && b.awoken && b.enabledValue && b.gameObject.activeInHierarchy;
         }
 
-        internal static void RunSeconds(float seconds)
-        {
-            int frames = (int)Math.Ceiling(seconds / FrameTime - 1e-4);
-            for (int i = 0; i < frames && !quitRequested; i++) Step();
-        }
-
         // Finds a live object by name, active ones first.
         internal static GameObject Find(string name)
         {

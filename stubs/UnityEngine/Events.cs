@@ -12,8 +12,6 @@ namespace UnityEngine.Events
     {
         private List<UnityAction> listeners = new List<UnityAction>();
 
-        internal int listenerCount => listeners.Count;
-
         public void AddListener(UnityAction call)
         {
             listeners.Add(call);

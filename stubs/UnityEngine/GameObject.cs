@@ -11,12 +11,8 @@ namespace UnityEngine
         internal bool keepOnLoad;
         private readonly Transform ownTransform;
 
-        public GameObject(string name) : this(name, true)
-        {
-        }
-
         // Every object gets a RectTransform, so UI objects and world objects are built alike.
-        internal GameObject(string name, bool rect)
+        internal GameObject(string name)
         {
             this.name = name;
             ownTransform = new RectTransform();
@@ -37,7 +33,7 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public string tag { get; set; } = "Untagged";
+        internal string tag { get; set; } = "Untagged";
 
         public bool activeSelf
         {
@@ -66,7 +62,7 @@ namespace UnityEngine
             else if (was && !now) Engine.Deactivate(this);
         }
 
-        public T GetComponent<T>()
+        internal T GetComponent<T>()
         {
             foreach (Component c in components)
             {

@@ -77,8 +77,6 @@ namespace UnityEngine
                 ownsMaterial = false;
             }
         }
-
-        internal Material sharedMaterial => assigned;
     }
 
     public class SpriteRenderer : Renderer
@@ -100,7 +98,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        [System.NonSerialized] internal readonly List<Particle> particles = new List<Particle>();
+        internal readonly List<Particle> particles = new List<Particle>();
         internal int maxParticles = 1000;
         internal bool isPlaying;
 
@@ -135,17 +133,11 @@ namespace UnityEngine
 
         public struct EmissionModule
         {
-            private readonly ParticleSystem system;
-
-            internal EmissionModule(ParticleSystem system)
-            {
-                this.system = system;
-            }
         }
 
         public MainModule main => new MainModule(this);
 
-        public EmissionModule emission => new EmissionModule(this);
+        public EmissionModule emission => new EmissionModule();
 
         public int particleCount => particles.Count;
 
@@ -198,11 +190,9 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         // What the scripts asked for, in order, for tests and the host to read.
-        [System.NonSerialized] internal readonly List<string> triggers = new List<string>();
-        [System.NonSerialized] internal readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        internal readonly List<string> triggers = new List<string>();
+        internal readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         internal string state;
-        internal int stateLayer;
-        internal float stateTime;
 
         public float speed { get; set; } = 1f;
 
@@ -226,8 +216,6 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             state = stateName;
-            stateLayer = layer;
-            stateTime = normalizedTime;
         }
     }
 
@@ -235,9 +223,7 @@ namespace UnityEngine
     {
         private float volumeValue = 1f;
         internal bool isPlaying;
-        internal int playCount;
-        internal float playDelay;
-        [System.NonSerialized] internal readonly List<AudioClip> oneShots = new List<AudioClip>();
+        internal readonly List<AudioClip> oneShots = new List<AudioClip>();
 
         public AudioClip clip { get; set; }
 
@@ -262,8 +248,6 @@ namespace UnityEngine
                 return;
             }
             isPlaying = true;
-            playDelay = delay;
-            playCount++;
         }
 
         public void PlayOneShot(AudioClip clip)

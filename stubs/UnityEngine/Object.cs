@@ -73,10 +73,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             T clone = Clone(original, parent);
-            Transform src = TransformOf(original), dst = TransformOf(clone);
-            dst.localPosition = src.localPosition;
-            dst.localRotation = src.localRotation;
-            Engine.Activate(dst.gameObject);
+            Engine.Activate(TransformOf(clone).gameObject);
             return clone;
         }
 
@@ -118,7 +115,7 @@ namespace UnityEngine
 
         private static GameObject CloneTree(GameObject src, Transform parent, Dictionary<Object, Object> map)
         {
-            var dst = new GameObject(src.name, src.transform is RectTransform);
+            var dst = new GameObject(src.name);
             dst.activeSelfValue = src.activeSelf;
             dst.layer = src.layer;
             dst.tag = src.tag;

@@ -59,7 +59,6 @@ namespace UnityEngine
 
     public enum ForceMode
     {
-        Force,
         Impulse
     }
 
@@ -71,7 +70,7 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            velocity = velocity + (mode == ForceMode.Impulse ? force : force * Time.deltaTime);
+            velocity = velocity + force;
         }
     }
 
@@ -119,7 +118,7 @@ namespace UnityEngine
             var found = new List<Collider>();
             foreach (Collider c in Engine.colliders)
             {
-                if (c.Live && InMask(c, layerMask) && Overlap(box, c.bounds)) found.Add(c);
+                if (c.Live && InMask(c, layerMask) && box.Intersects(c.bounds)) found.Add(c);
             }
             return found.ToArray();
         }
@@ -142,8 +141,8 @@ namespace UnityEngine
             {
                 if (!c.Live || !InMask(c, layerMask)) continue;
                 Bounds b = c.bounds;
-                Vector3 min = b.center - b.size / 2 - new Vector3(radius, radius, radius);
-                Vector3 max = b.center + b.size / 2 + new Vector3(radius, radius, radius);
+                Vector3 min = b.min - new Vector3(radius, radius, radius);
+                Vector3 max = b.max + new Vector3(radius, radius, radius);
                 if (Slab(origin, dir, min, max, out float t) && t <= maxDistance && t < best)
                 {
                     best = t;
@@ -176,12 +175,6 @@ namespace UnityEngine
             return true;
         }
 
-        private static bool Overlap(Bounds a, Bounds b)
-        {
-            Vector3 d = a.center - b.center, s = (a.size + b.size) / 2;
-            return Math.Abs(d.x) <= s.x && Math.Abs(d.y) <= s.y && Math.Abs(d.z) <= s.z;
-        }
-
         // Moves bodies, then sends OnTriggerEnter/OnTriggerExit to both sides of each pair whose
         // boxes start or stop overlapping while one of them is a trigger.
         internal static void Step(float dt)
@@ -200,17 +193,17 @@ namespace UnityEngine
             // Ordered by position then creation, so runs repeat exactly.
             live.Sort((p, q) =>
             {
-                int byX = (p.b.center.x - p.b.size.x / 2).CompareTo(q.b.center.x - q.b.size.x / 2);
+                int byX = p.b.min.x.CompareTo(q.b.min.x);
                 return byX != 0 ? byX : p.c.instanceId.CompareTo(q.c.instanceId);
             });
             var now = new List<(Collider, Collider)>();
             for (int i = 0; i < live.Count; i++)
             {
-                float maxX = live[i].b.center.x + live[i].b.size.x / 2;
-                for (int j = i + 1; j < live.Count && live[j].b.center.x - live[j].b.size.x / 2 <= maxX; j++)
+                float maxX = live[i].b.max.x;
+                for (int j = i + 1; j < live.Count && live[j].b.min.x <= maxX; j++)
                 {
                     Collider a = live[i].c, b = live[j].c;
-                    if ((!a.isTrigger && !b.isTrigger) || a.gameObject == b.gameObject || !Overlap(live[i].b, live[j].b)) continue;
+                    if ((!a.isTrigger && !b.isTrigger) || a.gameObject == b.gameObject || !live[i].b.Intersects(live[j].b)) continue;
                     if (ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
                     now.Add(a.instanceId < b.instanceId ? (a, b) : (b, a));
                 }

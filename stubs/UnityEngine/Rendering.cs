@@ -23,7 +23,7 @@ namespace UnityEngine.Rendering.PostProcessing
 
     public class PostProcessProfile : Object
     {
-        [System.NonSerialized] internal readonly List<Object> settings = new List<Object>();
+        internal readonly List<Object> settings = new List<Object>();
 
         internal PostProcessProfile()
         {

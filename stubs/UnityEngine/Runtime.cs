@@ -42,7 +42,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None,
         Alpha1,
         Alpha2,
         Alpha3,

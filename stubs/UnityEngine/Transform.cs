@@ -34,7 +34,7 @@ namespace UnityEngine
             get
             {
                 Vector3 s = localScaleValue;
-                return parentValue == null ? s : Mul(parentValue.lossyScale, s);
+                return parentValue == null ? s : Vector3.Scale(parentValue.lossyScale, s);
             }
         }
 
@@ -47,7 +47,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return parentValue == null ? localRotationValue : parentValue.rotation * localRotationValue; }
-            set { localRotationValue = parentValue == null ? value : Inverse(parentValue.rotation) * value; }
+            set { localRotationValue = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
         }
 
         public Vector3 right
@@ -138,29 +138,19 @@ namespace UnityEngine
 
         internal Vector3 TransformPoint(Vector3 local)
         {
-            return position + rotation * Mul(lossyScale, local);
+            return position + rotation * Vector3.Scale(lossyScale, local);
         }
 
         internal Vector3 InverseTransformPoint(Vector3 world)
         {
-            Vector3 v = Inverse(rotation) * (world - position);
+            Vector3 v = Quaternion.Inverse(rotation) * (world - position);
             Vector3 s = lossyScale;
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
-        }
-
-        private static Vector3 Mul(Vector3 a, Vector3 b)
-        {
-            return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         }
 
         private static float Div(float a, float b)
         {
             return b == 0 ? 0 : a / b;
-        }
-
-        internal static Quaternion Inverse(Quaternion q)
-        {
-            return new Quaternion(-q.x, -q.y, -q.z, q.w);
         }
     }
 
@@ -178,7 +168,7 @@ namespace UnityEngine
 
         public Rect rect
         {
-            get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); }
+            get { return new Rect { height = sizeDelta.y }; }
         }
     }
 }

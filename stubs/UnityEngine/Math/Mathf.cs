@@ -84,10 +84,5 @@ namespace UnityEngine
         {
             return (float)Math.Pow(f, p);
         }
-
-        internal static float LerpUnclamped(float a, float b, float t)
-        {
-            return a + (b - a) * t;
-        }
     }
 }

@@ -98,50 +98,10 @@ namespace UnityEngine
             return (float)d;
         }
 
+        // The conjugate, which is the inverse of a unit rotation.
         internal static Quaternion Inverse(Quaternion q)
         {
-            double n = (double)q.x * q.x + (double)q.y * q.y + (double)q.z * q.z + (double)q.w * q.w;
-            if (n == 0)
-            {
-                return identity;
-            }
-            return new Quaternion((float)(-q.x / n), (float)(-q.y / n), (float)(-q.z / n), (float)(q.w / n));
-        }
-
-        internal static Quaternion Normalize(Quaternion q)
-        {
-            double n = Math.Sqrt((double)q.x * q.x + (double)q.y * q.y + (double)q.z * q.z + (double)q.w * q.w);
-            if (n < 1e-9)
-            {
-                return identity;
-            }
-            return new Quaternion((float)(q.x / n), (float)(q.y / n), (float)(q.z / n), (float)(q.w / n));
-        }
-
-        // Spherical interpolation along the shorter arc; t is not clamped (eases may overshoot).
-        internal static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            double dot = (double)a.x * b.x + (double)a.y * b.y + (double)a.z * b.z + (double)a.w * b.w;
-            if (dot < 0)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                dot = -dot;
-            }
-            double wa, wb;
-            if (dot > 0.9995)
-            {
-                wa = 1 - t;
-                wb = t;
-            }
-            else
-            {
-                double theta = Math.Acos(Math.Min(1.0, dot));
-                double sin = Math.Sin(theta);
-                wa = Math.Sin((1 - t) * theta) / sin;
-                wb = Math.Sin(t * theta) / sin;
-            }
-            return Normalize(new Quaternion((float)(wa * a.x + wb * b.x), (float)(wa * a.y + wb * b.y),
-                (float)(wa * a.z + wb * b.z), (float)(wa * a.w + wb * b.w)));
+            return new Quaternion(-q.x, -q.y, -q.z, q.w);
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)

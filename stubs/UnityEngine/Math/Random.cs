@@ -5,7 +5,7 @@ namespace UnityEngine
     {
         private static System.Random rng = new System.Random();
 
-        // Restarts the sequence from a fixed seed (tests and the host use it for repeatable runs).
+        // Restarts the sequence from a fixed seed (the tests use it for repeatable runs).
         internal static void Seed(int seed)
         {
             rng = new System.Random(seed);

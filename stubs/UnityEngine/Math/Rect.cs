@@ -3,18 +3,6 @@ namespace UnityEngine
 {
     public struct Rect
     {
-        internal float x;
-        internal float y;
-        internal float width;
-
-        internal Rect(float x, float y, float width, float height)
-        {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
-        }
-
         public float height { get; set; }
     }
 }
