@@ -20,7 +20,7 @@ public static class Program
         return 0;
     }
 
-    public const int MonsterShots = 13, AdventurerShots = 14, SelectionBox = 15;
+    public const int MonsterShots = 13, AdventurerShots = 14, SelectionBox = 15, Floor = 18;
 
     static void IgnorePair(int a, int b)
     {
@@ -41,13 +41,14 @@ public static class Program
         LayerMask.layers["Leader"] = 16;
         // Shots fly on layers of their own: monsters' and the core's touch only adventurers,
         // adventurers' only monsters and the core (layer 17). The selection box touches only
-        // monsters (layer 10), not the core.
+        // monsters (layer 10), not the core. The walkable floor (Floor) touches nothing.
         Physics.ignoredLayers.Clear();
         for (int layer = 0; layer < 32; layer++)
         {
             if (layer != 11 && layer != 12 && layer != 16) IgnorePair(MonsterShots, layer);
             if (layer != 10 && layer != 17) IgnorePair(AdventurerShots, layer);
             if (layer != 10) IgnorePair(SelectionBox, layer);
+            IgnorePair(Floor, layer);
         }
         if (dataFolder != null) Application.persistentDataPath = System.IO.Path.GetFullPath(dataFolder);
         Engine.sceneBuilders["Menu"] = MenuScene.Build;

@@ -640,6 +640,13 @@ public class DayTests
             Assert.True(door.agent.enabled && door.entranceTile.entranceTile && door.entrancePath.activeSelf);
             Assert.Equal(threat + day, M.stats.threatValue);
             Assert.Equal(day, SceneManagerStatic.saveSlotsDays.Max());
+            if (day == 30)
+            {
+                // The new door has no path yet: the dungeon is invalid until one joins it.
+                Assert.Equal(PathsManager.PathValidation.Invalid, paths.isValid);
+                s.Run("call Editor OpenEditor", "call Editor ChangeEditChoice 1", "drag Tile_r01_c12 Tile_r01_c11 Tile_r01_c10 Tile_r01_c09 Tile_r02_c09 Tile_r03_c09 Tile_r04_c09", "call Editor CloseEditor");
+                Assert.Equal(PathsManager.PathValidation.Valid, paths.isValid);
+            }
         }
         Assert.Equal((12, 3), (M.partyManager.daysToAddNewParty, M.partyManager.daysToAddNewMember));
         s.NoExceptions();

@@ -130,6 +130,12 @@ public class DungeonEditTests
         Assert.Equal(V.Valid, paths.isValid);
         Assert.True(paths.pathToCoreValidationInfo == null);
 
+        // Cut, the corridor no longer joins the core; joined again through r05_c09, it does.
+        Assert.Contains("[console] Invalid path to Core", Said(s, "call Editor ChangeEditChoice 1", "drag Tile_r04_c09 Tile_r04_c10"));
+        Assert.Equal((V.Invalid, V.CoreError), (paths.isValid, paths.isCorePathValid));
+        s.Run("drag Tile_r05_c09 Tile_r04_c09 Tile_r04_c10");
+        Assert.Equal(V.Valid, paths.isValid);
+
         Goblins(s, "r04_c10");
         Monster goblin = M.monstersManager.monstersList[0];
         T("r04_c12").monsters.Add(goblin);
@@ -139,6 +145,11 @@ public class DungeonEditTests
         s.Run("call PathsManager ValidatePath");
         Assert.Equal(V.Valid, paths.isValid);
         Assert.True(paths.entranceWithMonstersInfo == null);
+
+        // A chest on a piece that touches no other path is out of reach.
+        s.Run("call Editor ChangeEditChoice 1", "drag Tile_r02_c08 Tile_r02_c09", "call Editor ChangeEditChoice 5");
+        Assert.Contains("[console] Invalid path to Treasure Chest", Said(s, "click Tile_r02_c08"));
+        Assert.Equal((V.Invalid, V.Valid), (paths.isValid, paths.isCorePathValid));
         s.NoExceptions();
     }
 

@@ -115,9 +115,12 @@ public static class GamePrefabs
         ("HealerPotion", typeof(HealerPotion), 6, true,  false),
     };
 
-    // Path pieces in the order Tile.pathsSides gives: end, straight, corner, T, cross; each has one
-    // sprite per dungeon rank F..S (Path.UpdateSprite).
-    static readonly string[] paths = { "PathEnd", "PathStraight", "PathCorner", "PathT", "PathCross" };
+    // Path pieces in the order Tile.pathsSides gives: end, straight, corner, T, cross, with their open
+    // sides unturned (bits 1 up, 2 right, 4 down, 8 left, as Tile.pathsSides); each has one sprite
+    // per dungeon rank F..S (Path.UpdateSprite).
+    static readonly (string name, int sides)[] paths = { ("PathEnd", 1), ("PathStraight", 5), ("PathCorner", 3), ("PathT", 11), ("PathCross", 15) };
+    static readonly Vector3[] sideDirections = { new Vector3(0, 1, 0), new Vector3(1, 0, 0), new Vector3(0, -1, 0), new Vector3(-1, 0, 0) };
+    public const float Lane = 1.5f;
 
     // Box sizes are local. Monsters are instantiated upright (Quaternion.identity); everything else
     // turned 90 degrees about x, lying on the ground, so its local y is the world's z.
@@ -274,11 +277,23 @@ public static class GamePrefabs
             if (e != Manager.MagicElements.None) infuser.elements.Add(Make.Object("Element_" + e, infuser.transform, false));
         }
 
-        foreach (string name in paths)
+        foreach (var (name, sides) in paths)
         {
             Path p = Make.Prefab<Path>(name);
             p.gameObject.tag = "Path";
             Make.Box(p.gameObject, Lying(3.75f, 0.1f), false);
+            // The floor the navigation builds on: the centre and a strip to the tile's edge on each
+            // open side, turned with the piece.
+            GameObject floor = Make.Object("Floor", p.transform);
+            floor.layer = Program.Floor;
+            Make.Box(floor, Lying(Lane, 0.1f), false);
+            for (int side = 0; side < 4; side++)
+            {
+                if ((sides & (1 << side)) == 0) continue;
+                Vector3 d = sideDirections[side];
+                BoxCollider strip = Make.Box(floor, new Vector3(d.x == 0 ? Lane : 1.875f, d.y == 0 ? Lane : 1.875f, 0.1f), false);
+                strip.center = d * 0.9375f;
+            }
             p.spriteRenderer = Make.Add<SpriteRenderer>("Sprite", p.transform);
             p.spritesList = Make.Sprites(name, Enum.GetValues(typeof(Manager.Ranks)).Length);
             s.paths.Add(p);

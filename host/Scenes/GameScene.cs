@@ -160,6 +160,9 @@ public static class GameScene
         GameObject dungeon = Make.Object("Dungeon");
         dungeon.transform.position = new Vector3(-Cell, 0, 0);
         m.surface = dungeon.AddComponent<NavMeshSurface>();
+        m.surface.layerMask = 1 << Program.Floor;
+        // The path pieces are placed under the PathsManager: it stands under the surface.
+        m.pathsManager.transform.SetParent(dungeon.transform);
         m.tilesHolder = Make.Object("Tiles", dungeon.transform);
         Expansion expansion = Make.Add<Expansion>("Expansions", dungeon.transform, false);
         expansion.availableExpansions = new List<Tile>();
@@ -209,7 +212,10 @@ public static class GameScene
             entrance.dungeonDoorFloor = Make.Add<SpriteRenderer>("DoorFloor", entrance.dungeonDoor.transform, open);
             entrance.dungeonDoorFloor.sprite = map.floorSprites[0];
             entrance.entrancePath = Make.Object("EntrancePath", entrance.dungeonDoor.transform, open);
+            // The door's floor, from the entrance tile's edge across the door's cell.
             entrance.navs = new List<GameObject> { Make.Object("Nav", entrance.dungeonDoor.transform, open) };
+            entrance.navs[0].layer = Program.Floor;
+            Make.Box(entrance.navs[0], new Vector3(Cell, 0.1f, GamePrefabs.Lane), false);
             entrance.startSpawn = Make.Object("Spawn", entrance.transform).transform;
             entrance.startSpawn.localPosition = new Vector3(2 * Cell, 0, 0);
             paths.dungeonEntrances.Add(entrance);

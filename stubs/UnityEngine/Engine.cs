@@ -183,6 +183,11 @@ namespace UnityEngine
             if (!destroyQueue.Contains(obj)) destroyQueue.Add(obj);
         }
 
+        internal static bool Queued(Object obj)
+        {
+            return destroyQueue.Contains(obj);
+        }
+
         private static void DestroyNow(Object obj)
         {
             if (obj.destroyed) return;
