@@ -30,6 +30,7 @@ public class GoodEndingManager : MonoBehaviour
 
     Sequence mySequence;
     Tween glowTween;
+    Tween walkTween;
     int index = 0;
     bool waitingForClick = false;
 
@@ -140,7 +141,7 @@ public class GoodEndingManager : MonoBehaviour
              // This walk is started apart from mySequence and lasts 12s, so it runs alongside the
              // whole fight timeline and its OnComplete restores the dialog when it ends rather
              // than when the sequence does.
-             dungeonMaster.transform.DOLocalMoveX(2.4f, 12f)
+             walkTween = dungeonMaster.transform.DOLocalMoveX(2.4f, 12f)
                     .OnComplete(() =>
                     {
                         dungeonMaster.SetBool("Walk", false);
@@ -311,9 +312,12 @@ public class GoodEndingManager : MonoBehaviour
 
     public void StartStory()
     {
-        // Killing the KillKing sequence here stops any steps still queued on it, so StartStory can
-        // be called directly to skip to the closing text without the old timeline firing later.
+        // Killing the sequence held now (arrival, fight or KillKing) and the 12s walk, and taking no
+        // more dialog clicks, stops any steps still queued, so StartStory can be called directly to
+        // skip to the closing text without the old timeline firing later.
         mySequence.Kill();
+        walkTween.Kill();
+        waitingForClick = false;
         dialog.gameObject.SetActive(false);
         bg.gameObject.SetActive(true);
         bg.color = Color.black;

@@ -73,25 +73,26 @@ public class EndingTests
         s.NoExceptions();
     }
 
-    // Job 34: the dungeon master falls: the bad ending, without the objects kept for the battle.
+    // Job 34: the two weak monsters fall at the outside wall, whose archers then shoot the dungeon
+    // master down: the bad ending, without the objects kept for the battle, then Menu.
     [Fact]
-    public void DungeonMasterFallenLeadsToTheBadEnding()
+    public void LastBattleLostLeadsToTheBadEnding()
     {
         using Scene s = LastBattle();
         LastBattleManager battle = s.Get<LastBattleManager>();
-        battle.outsideWall.currentHp = 1;
-        battle.dungeonMaster.currentHp = 1;
-        WaitFor(s, () => s.ActiveScene == "BadEnding");
+        WaitFor(s, () => s.ActiveScene == "BadEnding", 300);
+        Assert.Equal(0, battle.index);
         Assert.Equal(Entity.States.Dead, battle.dungeonMaster.state);
         Assert.Null(s.Get<Manager>());
         Assert.Null(s.Get<EndingSaveMonsters>());
         Assert.Null(s.Get<Monster>());
+        WaitFor(s, () => s.ActiveScene == "Menu", 60);
         s.NoExceptions();
     }
 
-    // Job 35: the good ending's dialog advances on clicks, StartStory skips to the story, and the
-    // story's end loads Menu; the bad ending plays by itself, its lines by phrase name, and Finish
-    // loads Menu.
+    // Job 35: the good ending's dialog advances on clicks, StartStory skips to the story (later
+    // clicks bring no dialog back), and the story's end loads Menu; the bad ending plays by itself,
+    // its lines by phrase name, and Finish loads Menu.
     [Fact]
     public void EndingsTellTheStoryThenLoadMenu()
     {
@@ -105,12 +106,14 @@ public class EndingTests
         Assert.Equal(("King", "King Text_1"), (dialog.talkerName.text, dialog.talkerText.text));
         s.Run("click");
         Assert.Equal(("Dungeon Master", "DM Text_2"), (dialog.talkerName.text, dialog.talkerText.text));
-        s.Run("call GoodEndingManager StartStory");
+        s.Run("call GoodEndingManager StartStory", "click", "click", "click", "click", "click");
         Assert.False(dialog.gameObject.activeSelf);
         s.Wait(2);
         GoodEndingManager good = s.Get<GoodEndingManager>();
         Assert.Equal("With the perish of the King", good.storyTexts[0].text);
-        s.Wait(45);
+        s.Wait(13);
+        Assert.False(dialog.gameObject.activeSelf);
+        s.Wait(32);
         Assert.Equal("Menu", s.ActiveScene);
 
         s.Load("BadEnding");

@@ -1,8 +1,8 @@
 // The two ending scenes as the editor would have set them up. GoodEnding: GoodEndingManager with its
 // dialog (EndingDialog), the throne room's characters, 6 story texts, music (2 clips) and fx
 // (8 clips) as it indexes them. BadEnding: BadEndingManager with 6 story texts, music (1 clip).
-// No text is written here: the scripts set every line (BadEnding and EndingDialog through
-// LeanLocalization by phrase name).
+// The only text written here is TheEnd's, which no script sets: the scripts set every other line
+// (BadEnding and EndingDialog through LeanLocalization by phrase name).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,6 +15,7 @@ public static class EndingScenes
         GoodEndingManager ending = Make.Add<GoodEndingManager>("GoodEndingManager");
         ending.storyTexts = StoryTexts(canvas);
         ending.theEnd = Hidden(Make.Add<Text>("TheEnd", canvas));
+        ending.theEnd.text = "The End";
         ending.bg = Make.Add<Image>("Background", canvas);
         ending.dialog = Make.Add<EndingDialog>("Dialog", canvas);
         ending.dialog.gameObject.SetActive(false);
@@ -49,6 +50,7 @@ public static class EndingScenes
         BadEndingManager ending = Make.Add<BadEndingManager>("BadEndingManager");
         ending.storyTexts = StoryTexts(canvas);
         ending.theEnd = Hidden(Make.Add<Text>("TheEnd", canvas));
+        ending.theEnd.text = "The End";
         ending.bg = Make.Add<Image>("Background", canvas);
         ending.musicSource = Make.Add<AudioSource>("MusicSource", ending.transform);
         ending.fxSource = Make.Add<AudioSource>("FxSource", ending.transform);

@@ -26,7 +26,8 @@ public static class LastBattleScene
     const int OutsideWallHp = 250, CityWallHp = 400, ArchersPerWall = 4;
     static readonly (int hp, int damage, float cooldown, int arrowSpeed) archer = (20, 3, 3f, 12);
 
-    // The dungeon master waits behind the monsters: hp, damage, attack cooldown, range, chase range, speed.
+    // The dungeon master waits ahead of the monsters, within the outside wall archers' reach (15 at
+    // least), who shoot it once no monster is nearer: hp, damage, attack cooldown, range, chase range, speed.
     static readonly (int hp, int damage, float cooldown, float range, float chase, float speed) master = (600, 25, 1.0f, 0.6f, 4f, 2.0f);
 
     static ArcherArrowLastBattle arrowPrefab;
@@ -77,7 +78,7 @@ public static class LastBattleScene
         dm.agent.speed = master.speed;
         dm.rgbd = dm.gameObject.AddComponent<Rigidbody>();
         dm.rgbd.drag = 10;
-        dm.transform.position = new Vector3(-24f, 0, 0);
+        dm.transform.position = new Vector3(-3f, 0, 0);
 
         foreach (GameObject later in new[] { battle.cityHolder, battle.cityAdventurersHolder, battle.castleYardHolder, battle.castleYardAdventurersHolder })
         {
