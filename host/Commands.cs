@@ -1,5 +1,5 @@
-// The device side of the start: typed commands become button calls, mouse and key input, and
-// frames. call, click, drag, key, wait, show, quit.
+// The device side of the start: typed commands become button calls, mouse, wheel and key input, and
+// frames. call, click, drag, key, wheel, wait, show, quit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,15 +33,19 @@ public class Commands
             {
                 case "call": Call(words[1], words[2], words.Skip(3).ToArray()); break;
                 case "click": Click(words.Length > 1 ? Find(words[1]) : null); break;
-                case "drag": Drag(words.Skip(1).Select(Find).ToArray()); break;
-                case "key": Input.PressKey(Enum.Parse<KeyCode>(words[1])); Frame(); break;
+                case "drag":
+                    if (words.Length == 4 && words[3].StartsWith("(")) Drag(Find(words[1]), int.Parse(words[2]), Vector(words[3]));
+                    else Drag(words.Skip(1).Select(Find).ToArray());
+                    break;
+                case "key": Key(Enum.Parse<KeyCode>(words[1]), words.Length > 2 ? words[2] : "press"); break;
+                case "wheel": Input.nextScroll = new Vector2(0, float.Parse(words[1], CultureInfo.InvariantCulture)); Frame(); break;
                 case "wait": Wait(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
                 case "show": Show(words[1]); break;
                 case "quit": Engine.quitRequested = true; break;
                 default: output.WriteLine("unknown command: " + words[0]); break;
             }
         }
-        catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException || e is InvalidOperationException)
+        catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException || e is InvalidOperationException || e is InvalidCastException || e is OverflowException)
         {
             output.WriteLine("cannot: " + line + " (" + e.Message + ")");
         }
@@ -96,7 +100,16 @@ public class Commands
         if (type.IsEnum) return Enum.Parse(type, arg);
         if (type == typeof(GameObject)) return Find(arg);
         if (typeof(Component).IsAssignableFrom(type)) return Targets(arg).First(type.IsInstanceOfType);
+        if (type == typeof(Vector2)) return Vector(arg);
         return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+    }
+
+    // "(x,y)"
+    private static Vector2 Vector(string arg)
+    {
+        float[] v = arg.Trim('(', ')').Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+        if (v.Length != 2) throw new FormatException("not (x,y): " + arg);
+        return new Vector2(v[0], v[1]);
     }
 
     // Components of the live object with that name, or live components of the type with that name.
@@ -191,15 +204,53 @@ public class Commands
         Frame();
     }
 
-    // Public values and texts of a component type or of an object's components.
+    // A press lasts one frame; a held key stays down over the commands and waits until released.
+    public void Key(KeyCode key, string how)
+    {
+        switch (how)
+        {
+            case "press": Input.PressKey(key); break;
+            case "hold": Input.PressKey(key); Input.held.Add(key); break;
+            case "release": Input.held.Remove(key); break;
+            default: throw new ArgumentException("hold or release, not " + how);
+        }
+        Frame();
+    }
+
+    // Press a button (0 left, 1 right, 2 middle) on the object, move the pointer by a distance in
+    // screen pixels over ten frames, release: the button as the scripts read it, and the object's
+    // begin-drag, drag and end-drag handlers.
+    public void Drag(GameObject go, int button, Vector2 distance)
+    {
+        PointAt(go);
+        Frame();
+        Vector3 start = Input.mousePosition;
+        PointerEventData Pointer() => new PointerEventData(EventSystem.current) { button = (PointerEventData.InputButton)button, position = new Vector2(Input.mousePosition.x, Input.mousePosition.y) };
+        Input.Press(button);
+        if (button == 0) Engine.QueueMouse(go, "OnMouseDown");
+        Frame();
+        foreach (IBeginDragHandler h in go.components.OfType<IBeginDragHandler>().ToArray()) h.OnBeginDrag(Pointer());
+        for (int i = 1; i <= 10; i++)
+        {
+            Input.mousePosition = new Vector3(start.x + distance.x * i / 10, start.y + distance.y * i / 10, start.z);
+            foreach (IDragHandler h in go.components.OfType<IDragHandler>().ToArray()) h.OnDrag(Pointer());
+            Frame();
+        }
+        Input.Release(button);
+        foreach (IEndDragHandler h in go.components.OfType<IEndDragHandler>().ToArray()) h.OnEndDrag(Pointer());
+        if (button == 0) Engine.QueueMouse(go, "OnMouseUp");
+        Frame();
+    }
+
+    // Public values and texts of a component type or of an object's components, and where it is.
     public void Show(string target)
     {
         GameObject go = Engine.Find(target);
-        if (go != null) output.WriteLine(go.name + " active = " + go.activeInHierarchy);
+        if (go != null) output.WriteLine(go.name + " active = " + go.activeInHierarchy + ", position = " + go.transform.position);
         foreach (Component c in Targets(target).Take(go != null ? int.MaxValue : 1))
         {
             if (c is Transform) continue;
-            output.WriteLine(c.name + " <" + c.GetType().Name + ">");
+            output.WriteLine(c.name + " <" + c.GetType().Name + ">" + (go == null ? " position = " + c.transform.position : ""));
             foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             {
                 output.WriteLine("  " + f.Name + " = " + Describe(f.GetValue(c)));

@@ -96,25 +96,25 @@ public class CameraScript : MonoBehaviour
 
         if (Input.GetKey(KeyCode.UpArrow))
         {
-            // Dividing by timeScale keeps the pan speed constant when the game is sped up. At
-            // timeScale 0 this divides by zero.
-            transform.position += new Vector3(0, 0, Time.deltaTime / Time.timeScale * speed);
+            // The unscaled frame time keeps the pan speed constant when the game is sped up or
+            // paused.
+            transform.position += new Vector3(0, 0, Time.unscaledDeltaTime * speed);
             Manager.instance.tutorialManager.CompleteTaskObjetive(TutorialManager.Tasks.Camera, 0);
         }
         else if (Input.GetKey(KeyCode.DownArrow))
         {
-            transform.position += new Vector3(0, 0, Time.deltaTime / Time.timeScale * -speed);
+            transform.position += new Vector3(0, 0, Time.unscaledDeltaTime * -speed);
             Manager.instance.tutorialManager.CompleteTaskObjetive(TutorialManager.Tasks.Camera, 0);
         }
 
         if(Input.GetKey(KeyCode.LeftArrow))
         {
-            transform.position += new Vector3(Time.deltaTime / Time.timeScale * -speed, 0, 0);
+            transform.position += new Vector3(Time.unscaledDeltaTime * -speed, 0, 0);
             Manager.instance.tutorialManager.CompleteTaskObjetive(TutorialManager.Tasks.Camera, 0);
         }
         else if(Input.GetKey(KeyCode.RightArrow))
         {
-            transform.position += new Vector3(Time.deltaTime / Time.timeScale * speed, 0, 0);
+            transform.position += new Vector3(Time.unscaledDeltaTime * speed, 0, 0);
             Manager.instance.tutorialManager.CompleteTaskObjetive(TutorialManager.Tasks.Camera, 0);
         }     
 

@@ -81,21 +81,19 @@ public class GameSceneTests
         float size = cam.thisCamera.orthographicSize, x = cam.transform.position.x;
         try
         {
-            Input.held.Add(KeyCode.LeftArrow);
-            s.Wait(0.1f);
+            s.Run("key LeftArrow hold", "wait 0.1");
             Assert.True(cam.transform.position.x < x);
-            s.Wait(5);
+            s.Run("wait 5");
         }
         finally
         {
-            Input.held.Clear();
+            s.Run("key LeftArrow release");
         }
         // Held far past the edge: the view's left side stops at the map's (40 wide, centred).
         float halfWidth = cam.thisCamera.orthographicSize * Screen.width / Screen.height;
         Assert.Equal(halfWidth - 20, cam.transform.position.x, 3);
 
-        Input.nextScroll = new Vector2(0, 4);
-        s.Wait(0.5f);
+        s.Run("wheel 4", "wait 0.5");
         Assert.Equal(size - 1, cam.thisCamera.orthographicSize, 3);
         s.NoExceptions();
     }

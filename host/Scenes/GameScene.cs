@@ -445,14 +445,16 @@ public static class GameScene
         transmutator.essenceToConvert = 100;
         m.transmutatorInfo = transmutator;
 
-        // The magic infuser: a snapping scroll of monster cards (filled once the prefabs exist)
-        // and the 8 elements in MagicElements order (elementsList[element - 1]).
+        // The magic infuser: a snapping scroll of monster cards (filled once the prefabs exist),
+        // whose moves start the snap, and the 8 elements in MagicElements order
+        // (elementsList[element - 1]).
         MagicInfuserInfo infuser = Panel<MagicInfuserInfo>("MagicInfuserInfo", ui);
         infuser.canvasGroup = infuser.GetComponent<CanvasGroup>();
         infuser.monstersSnap = Make.Add<MonstersScrollSnap>("Monsters", infuser.transform);
         infuser.monstersSnap.magicInfuserInfo = infuser;
         infuser.monstersSnap.scrollRect = infuser.monstersSnap.gameObject.AddComponent<ScrollRect>();
         infuser.monstersSnap.scrollRect.content = Rect("Content", infuser.monstersSnap.transform);
+        infuser.monstersSnap.scrollRect.onValueChanged.AddListener(infuser.monstersSnap.StartScroll);
         infuser.monstersInfuserList = new List<MagicInfuserMonster>();
         infuser.elementsList = new List<MagicInfuserElement>();
         for (int i = 1; i <= 8; i++)
@@ -634,8 +636,11 @@ public static class GameScene
         ResearchTree tree = Make.Add<ResearchTree>("ResearchTree", null, false);
         tree.canvas = tree.gameObject.AddComponent<Canvas>();
         tree.overlay = Make.Object("ResearchOverlay", null, false);
+        // The view fills the screen; the nodes take twice its width and height, room to pan.
         MiddleClickScrollRect scroll = Make.Add<MiddleClickScrollRect>("Scroll", tree.transform);
+        ((RectTransform)scroll.transform).sizeDelta = new Vector2(1920, 1080);
         scroll.content = Rect("Nodes", scroll.transform);
+        scroll.content.sizeDelta = new Vector2(3840, 2160);
         tree.allNodes = new List<ResearchInfo>();
         m.researchTree = tree;
 

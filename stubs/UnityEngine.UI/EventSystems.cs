@@ -25,6 +25,8 @@ namespace UnityEngine.EventSystems
         }
 
         public InputButton button { get; set; }
+
+        internal Vector2 position { get; set; }
     }
 
     public interface IPointerClickHandler
@@ -40,5 +42,20 @@ namespace UnityEngine.EventSystems
     public interface IPointerExitHandler
     {
         void OnPointerExit(PointerEventData eventData);
+    }
+
+    public interface IBeginDragHandler
+    {
+        void OnBeginDrag(PointerEventData eventData);
+    }
+
+    public interface IDragHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+
+    public interface IEndDragHandler
+    {
+        void OnEndDrag(PointerEventData eventData);
     }
 }

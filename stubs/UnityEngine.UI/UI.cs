@@ -1,5 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine.UI): plain data holders written for this project.
+// Stand-in for the Unity engine (UnityEngine.UI): plain data holders and a scroll view that drags
+// its content, written for this project.
 using UnityEngine.EventSystems;
+using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
@@ -82,22 +84,58 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : MonoBehaviour
+    // A left drag moves the content with the pointer (no elasticity or inertia); once a frame,
+    // after Update, a moved content raises onValueChanged with the normalized position, as the
+    // engine does.
+    public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
+        private Vector2 pointerStart, contentStart, previous;
+
         public RectTransform content { get; set; }
 
         public Vector2 velocity { get; set; }
 
-        public float horizontalNormalizedPosition { get; set; }
+        public UnityEvent<Vector2> onValueChanged { get; set; } = new UnityEvent<Vector2>();
 
-        public float verticalNormalizedPosition { get; set; }
+        // 0 at the content's start, 1 at its end; content and view are measured from their
+        // lower-left corners, the view being this object's rect.
+        public float horizontalNormalizedPosition
+        {
+            get { return Normalized(content.anchoredPosition.x, content.sizeDelta.x, View.x); }
+            set { content.anchoredPosition = new Vector2(-value * (content.sizeDelta.x - View.x), content.anchoredPosition.y); }
+        }
+
+        public float verticalNormalizedPosition
+        {
+            get { return Normalized(content.anchoredPosition.y, content.sizeDelta.y, View.y); }
+            set { content.anchoredPosition = new Vector2(content.anchoredPosition.x, -value * (content.sizeDelta.y - View.y)); }
+        }
+
+        private Vector2 View => ((RectTransform)transform).sizeDelta;
+
+        private static float Normalized(float position, float contentSize, float viewSize)
+        {
+            return contentSize > viewSize ? -position / (contentSize - viewSize) : (position < 0 ? 1 : 0);
+        }
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
+            if (eventData.button == PointerEventData.InputButton.Left)
+            {
+                pointerStart = eventData.position;
+                contentStart = content.anchoredPosition;
+            }
         }
 
+        // The pointer's move in the canvas's units.
         public virtual void OnDrag(PointerEventData eventData)
         {
+            if (eventData.button == PointerEventData.InputButton.Left)
+            {
+                Canvas canvas = GetComponentInParent<Canvas>();
+                float scale = canvas != null ? canvas.scaleFactor : 1;
+                content.anchoredPosition = new Vector2(contentStart.x + (eventData.position.x - pointerStart.x) / scale, contentStart.y + (eventData.position.y - pointerStart.y) / scale);
+            }
         }
 
         // Only the left button drags, as the scripts expect: ending a left drag stops the scroll.
@@ -106,6 +144,16 @@ namespace UnityEngine.UI
             if (eventData.button == PointerEventData.InputButton.Left)
             {
                 velocity = Vector2.zero;
+            }
+        }
+
+        protected virtual void LateUpdate()
+        {
+            Vector2 position = content.anchoredPosition;
+            if (position.x != previous.x || position.y != previous.y)
+            {
+                previous = position;
+                onValueChanged.Invoke(new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition));
             }
         }
     }

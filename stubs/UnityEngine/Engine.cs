@@ -313,6 +313,12 @@ namespace UnityEngine
             {
                 Report(e);
             }
+            // LateUpdate sees what Update and the tweens moved this frame.
+            for (int i = 0; i < count; i++)
+            {
+                MonoBehaviour b = behaviours[i];
+                if (Runs(b) && b.started) Send(b, "LateUpdate");
+            }
 
             if (pendingLoad != null) pendingLoad.Tick();
             Physics.Step(Time.deltaTime);

@@ -6,6 +6,8 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
+    public delegate void UnityAction<T0>(T0 arg0);
+
     // Calls its listeners in the order they were added.
     [Serializable]
     public class UnityEvent
@@ -27,6 +29,25 @@ namespace UnityEngine.Events
             foreach (UnityAction call in listeners.ToArray())
             {
                 call();
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0>
+    {
+        private List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call)
+        {
+            listeners.Add(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in listeners.ToArray())
+            {
+                call(arg0);
             }
         }
     }

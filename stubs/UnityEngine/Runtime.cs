@@ -15,7 +15,7 @@ namespace UnityEngine
 
         internal static float unscaledTime { get; private set; }
 
-        internal static float unscaledDeltaTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
