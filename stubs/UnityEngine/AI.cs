@@ -111,7 +111,7 @@ namespace UnityEngine.AI
             area = new List<Bounds>();
             foreach (Collider c in Engine.colliders)
             {
-                if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if (!c.Live || !Physics.InMask(c, layerMask)) continue;
                 Transform t = c.transform;
                 while (t != null && t != transform && !Engine.Queued(t.gameObject)) t = t.parent;
                 if (t != transform) continue;

@@ -180,7 +180,7 @@ namespace UnityEngine
 
         internal static void QueueDestroy(Object obj)
         {
-            if (!destroyQueue.Contains(obj)) destroyQueue.Add(obj);
+            if (!Queued(obj)) destroyQueue.Add(obj);
         }
 
         internal static bool Queued(Object obj)
@@ -292,11 +292,7 @@ namespace UnityEngine
                     Send(b, "Start");
                 }
             }
-            for (int i = 0; i < count; i++)
-            {
-                MonoBehaviour b = behaviours[i];
-                if (Runs(b) && b.started) Send(b, "Update");
-            }
+            SendStarted(count, "Update");
 
             foreach (Routine r in routines.ToArray())
             {
@@ -319,11 +315,7 @@ namespace UnityEngine
                 Report(e);
             }
             // LateUpdate sees what Update and the tweens moved this frame.
-            for (int i = 0; i < count; i++)
-            {
-                MonoBehaviour b = behaviours[i];
-                if (Runs(b) && b.started) Send(b, "LateUpdate");
-            }
+            SendStarted(count, "LateUpdate");
 
             if (pendingLoad != null) pendingLoad.Tick();
             Physics.Step(Time.deltaTime);
@@ -353,6 +345,16 @@ namespace UnityEngine
         private static bool Runs(MonoBehaviour b)
         {
             return !b.destroyed && b.awoken && b.enabledValue && b.gameObject.activeInHierarchy;
+        }
+
+        // The message to the first count behaviours that run and have started.
+        private static void SendStarted(int count, string message)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                MonoBehaviour b = behaviours[i];
+                if (Runs(b) && b.started) Send(b, message);
+            }
         }
 
         // Finds a live object by name, active ones first.

@@ -123,7 +123,7 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        private static bool InMask(Collider c, int mask)
+        internal static bool InMask(Collider c, int mask)
         {
             return (mask & (1 << c.gameObject.layer)) != 0;
         }
