@@ -109,9 +109,8 @@ public class AStarScriptThief: MonoBehaviour {
         // Finding the treasure stops further tile handling and starts the delayed escape.
         if (thief.currentTile.entityInTile != null && thief.currentTile.entityInTile.typeName == "Treasure") {
             foundLookingFor = true;
-            // Stops half a unit short on z of the treasure destination while the teleport timer
-            // runs.
-            agent.SetDestination(new Vector3(destination.transform.position.x, destination.transform.position.y, destination.transform.position.z - 0.5f));
+            // Stops half a unit short on z of the treasure's tile while the teleport timer runs.
+            agent.SetDestination(new Vector3(thief.currentTile.transform.position.x, thief.currentTile.transform.position.y, thief.currentTile.transform.position.z - 0.5f));
             thief.TeleportOutside();
             return true;
         }

@@ -126,9 +126,10 @@ public class Adventurer : Entity, IKillable
 
             if(monster.state == States.Dead)
             {
-                // Removing inside a forward loop shifts the next element into index i, so that
-                // monster is not checked this pass; it is picked up on the next call.
+                // Removing inside a forward loop shifts the next element into index i, so the index
+                // steps back to check that monster too.
                 party.monstersInCombat.Remove(monster);
+                i--;
                 continue;
             }
 
@@ -327,9 +328,9 @@ public class Adventurer : Entity, IKillable
             }
         }
 
-        // When an undead rise is possible, the component is kept alive so the delayed callback can
+        // When an undead rise is scheduled, the component is kept alive so the delayed callback can
         // still run; BecomeUndead destroys it afterwards.
-        if(!isUndeadLichGhoul)
+        if(undeadTween == null)
             Destroy(this);
 
         Destroy(aStarScript);

@@ -46,7 +46,8 @@ public class Arcanist : Building, IUsable
             ParticleSystem.Particle[] particles = new ParticleSystem.Particle[particle.particleCount];
             int size = particle.GetParticles(particles);
 
-            int diff = Mathf.Abs(mainModule.maxParticles - Manager.instance.stats.currentMagicStones);
+            // The surplus is counted among the live particles, so a cap far above them trims none.
+            int diff = Mathf.Max(0, size - Manager.instance.stats.currentMagicStones);
             for (int i = 0; i < diff; i++)
             {
                 // A negative remaining lifetime makes the particle expire. Only the first size -
@@ -55,8 +56,6 @@ public class Arcanist : Building, IUsable
             }
 
             particle.SetParticles(particles, size - diff);
-            // The cap is lowered after trimming, so the difference above is measured from the old
-            // cap.
             mainModule.maxParticles = Mathf.Min(50, Manager.instance.stats.currentMagicStones);
         }
     }

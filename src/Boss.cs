@@ -24,8 +24,10 @@ public class Boss: Adventurer {
                 Monster monster = (Monster) party.monstersInCombat[i];
 
                 if (monster.state == States.Dead) {
-                    // Dead monsters are dropped from the combat list as the loop walks it.
+                    // Dead monsters are dropped from the combat list as the loop walks it; the index
+                    // steps back so the monster moved into this slot is checked too.
                     party.monstersInCombat.Remove(monster);
+                    i--;
                 } else {
                     float dist = Vector3.Distance(transform.position, monster.transform.position);
 

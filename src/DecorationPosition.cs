@@ -27,9 +27,9 @@ public class DecorationPosition : MonoBehaviour
             else if (moveTogetherY)
                 transform.localPosition = new Vector3(transform.localPosition.x, moveTogetherWith.localPosition.y, transform.localPosition.z);
             else if(moveXFollowingY)
-                transform.localPosition = new Vector3(moveTogetherWith.localPosition.y, transform.localPosition.y);
+                transform.localPosition = new Vector3(moveTogetherWith.localPosition.y, transform.localPosition.y, transform.localPosition.z);
             else if(moveYFollowingX)
-                transform.localPosition = new Vector3(transform.localPosition.x, moveTogetherWith.localPosition.x);
+                transform.localPosition = new Vector3(transform.localPosition.x, moveTogetherWith.localPosition.x, transform.localPosition.z);
         }
         else
         {

@@ -670,7 +670,10 @@ public class Entity : MonoBehaviour, IKillable
 
     public void ShowHealthBar()
     {
-        healthBar.UpdateHealthBar();
+        if (healthBar != null)
+        {
+            healthBar.UpdateHealthBar();
+        }
     }
 
     public void GainExperience(int amount)
@@ -763,7 +766,6 @@ public class Entity : MonoBehaviour, IKillable
         }
         else
         {
-            magicElementSpriteRenderer.size = new Vector2(1.7f, 1f);
             if(magicElementAnimator != null)
             {
                 magicElementAnimator.Play("Activate");
@@ -956,8 +958,12 @@ public class Entity : MonoBehaviour, IKillable
         explodeTween.Kill();
         berserkTween.Kill();
         damageReducedTween.Kill();
-        // Clearing DamageReduced does not restore BaseDamage; only the expiry callback does that.
-        DamageReduced = false;
+        // The killed expiry callback would have restored BaseDamage, so it is restored here.
+        if (DamageReduced)
+        {
+            DamageReduced = false;
+            BaseDamage = initialDamage;
+        }
         if (Berserk)
         {
             Berserk = false;

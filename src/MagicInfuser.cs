@@ -37,13 +37,13 @@ public class MagicInfuser : Building, IUsable
 
     /// <summary>
     /// Moves a monster from its old element to a new one. elementIndex 0 means None, and it clears
-    /// the old icon without lighting a new one.
+    /// the old icon, unless another monster type still carries it, without lighting a new one.
     /// </summary>
     public void SendElementToMonster(int elementIndex, Monster monster)
     {
         if (monster.MagicElement != Manager.MagicElements.None)
         {
-            elements[(int)monster.MagicElement - 1].SetActive(false);
+            elements[(int)monster.MagicElement - 1].SetActive(Manager.instance.magicInfuserInfo.monstersInfuserList.Exists(m => m.monsterPrefab.MagicElement == monster.MagicElement));
         }
 
         if (elementIndex == 0)

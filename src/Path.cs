@@ -43,6 +43,7 @@ public class Path : MonoBehaviour
         }
 
         // Glow eases from 10 down to 1 over 0.8 s.
+        tween.Kill();
         tween = DOVirtual.Float(10, 1, 0.8f, (float value) => {
             spriteRenderer.material.SetFloat("_Glow", value);
         }).SetEase(Ease.OutExpo);

@@ -44,7 +44,7 @@ public class Projectile : MonoBehaviour
 
 		var directionVector = Quaternion.AngleAxis(offset, Vector3.forward) * transform.right;
 		var tempVector = directionVector;
-		tempVector.y = transform.position.y;
+		tempVector.y = 0;
 		directionVector = tempVector;
 
 		// Fire
@@ -120,6 +120,7 @@ public class Projectile : MonoBehaviour
 					{
 						GameObject arrow = monster.stuckProjectiles[0];
 						monster.stuckProjectiles.RemoveAt(0);
+						Manager.instance.projectiles.Remove(arrow);
 						Destroy(arrow);
 					}
 

@@ -190,7 +190,7 @@ public class SkillsManager : MonoBehaviour
             skillSelected = (Skills)index;
 
             // A skill still in cooldown can be cast early by paying magic stones; here the balance
-            // is only checked, and it is spent in ActivateSkill.
+            // is only checked, and it is spent in ActivateCooldown once the cast lands.
             if (CheckInCooldown())
             {
                 if (!CheckMagicStones(false)) { return; }
@@ -220,9 +220,9 @@ public class SkillsManager : MonoBehaviour
 
     public bool ActivateSkill()
     {
-        // Stones are spent before the target checks, so a paid cast on an empty area still costs
-        // stones and returns false.
-        CheckMagicStones(true);
+        // An early cast needs its stones; they are spent in ActivateCooldown, once the cast has
+        // found its targets.
+        if (!CheckMagicStones(false)) { return false; }
 
         switch (skillSelected)
         {
@@ -372,6 +372,7 @@ public class SkillsManager : MonoBehaviour
 
     public void ActivateCooldown()
     {
+        CheckMagicStones(true);
         skillsList[(int)skillSelected].Activate();
     }
 
@@ -450,6 +451,8 @@ public class SkillsManager : MonoBehaviour
                 skillSelection.monstersHit[i].overtimeOnHit = true;
             }
         }
+
+        Manager.instance.soundManager.PlayFxSound(54);
     }
 
     private void ActivateRaiseTheDead()

@@ -168,6 +168,21 @@ public class BuildingJobsTests
         s.NoExceptions();
     }
 
+    // Placed under the engine's default particle cap, far above the stones, with no live
+    // particles: the cap comes down to the stones and Start runs through.
+    [Fact]
+    public void ArcanistStartsUnderACapAboveItsLiveParticles()
+    {
+        using Scene s = NewDungeon();
+        Manager m = Manager.instance;
+        m.stats.currentMagicStones = 10;
+        var prefabParticles = ((Arcanist)m.buildingsManager.buildingsPrefabs[3]).particle.main;
+        prefabParticles.maxParticles = 1000;
+        PlaceBuilding(s, "arcanist", "Tile_r05_c11");
+        Assert.Equal(10, m.buildingsManager.currentArcanist.particle.main.maxParticles);
+        s.NoExceptions();
+    }
+
     [Fact]
     public void ResearchIsRefusedWhenShortUnlockedOrAboveTheRankAndRestoredUnpaid()
     {

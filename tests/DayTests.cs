@@ -121,7 +121,9 @@ public class DayTests
         var seen = new HashSet<Object>();
         var shots = new HashSet<string>();
         int numbers = 0, criticals = 0;
-        bool goblinFought = false;
+        bool goblinFought = false, level = true;
+        // The imp stands a unit above the floor: its fireballs still fly level.
+        imp.transform.position += Vector3.up;
         Day(s, () =>
         {
             foreach (DamageNumber d in s.All<DamageNumber>().Where(seen.Add))
@@ -129,11 +131,16 @@ public class DayTests
                 numbers++;
                 if (d.damageText.fontSize == 30 && d.damageText.color.Equals(Color.red)) criticals++;
             }
-            foreach (Projectile p in s.All<Projectile>().Where(seen.Add)) shots.Add(p.owner.GetType().Name + " " + p.GetType().Name);
+            foreach (Projectile p in s.All<Projectile>().Where(seen.Add))
+            {
+                shots.Add(p.owner.GetType().Name + " " + p.GetType().Name);
+                level &= p.rgbd == null || p.rgbd.velocity.y == 0;
+            }
             goblinFought |= goblin.state == Entity.States.Combat && goblin.currentHp < goblin.currentMaxHp;
         });
         Assert.True(goblinFought);
         Assert.Contains("Imp Fireball", shots);
+        Assert.True(level);
         Assert.Contains("Core CoreAttack", shots);
         Assert.True(numbers > 10 && criticals > 0, numbers + " numbers, " + criticals + " criticals");
         Assert.True(imp.experience > 0);
@@ -233,6 +240,11 @@ public class DayTests
         Assert.False(sk.skillSelection.gameObject.activeSelf);
         M.stats.currentMagicStones = 7;
         s.Wait(5); // the first cast wears off
+        // A cast that finds no adventurers costs nothing.
+        s.Run("call SkillsManager SelectSkill 3", "click " + M.coreManager.core.name);
+        s.Wait(0.3f);
+        Assert.Equal(7, M.stats.currentMagicStones);
+        Assert.Contains("[console] There are no adventurers in the selected area", s.Output.ToString());
         s.Run("call SkillsManager SelectSkill 3", "click " + party[0].name);
         s.Wait(0.3f);
         Assert.Equal(2, M.stats.currentMagicStones);
@@ -522,9 +534,11 @@ public class DayTests
         Monster undead = s.Get<Undead>();
         foreach (Adventurer a in party.adventurers) a.agent.speed = 0;
         // One kill in ten rises, a second later: kill fresh members until one does.
+        var killed = new List<Adventurer>();
         for (int i = 0; i < 100 && pm.adventurersUndead.Count == 0; i++)
         {
             Adventurer a = Object.Instantiate(pm.adventurersPrefabs[0], party.entrance.startSpawn.position, Quaternion.Euler(90, 0, 0), pm.transform);
+            killed.Add(a);
             (a.party, a.agent.speed) = (party, 0);
             party.AddAdventurer(a);
             pm.allAdventurersAlive.Add(a);
@@ -535,6 +549,8 @@ public class DayTests
         }
         Monster risen = Assert.Single(pm.adventurersUndead);
         Assert.IsType<Undead>(risen);
+        // The dead that did not rise lose their Adventurer component as the risen one does.
+        Assert.True(killed.Count > 1 && killed.All(a => a == null));
         Assert.True(risen.revivedAsUndead);
         Assert.Contains(risen, party.monstersInCombat);
         Assert.Contains(risen.statusEffects.statusEffectsList, e => e.status == StatusEffectManager.StatusEffectValues.RiseUndead);
@@ -579,12 +595,15 @@ public class DayTests
         }).ToArray();
         s.Wait(0.1f);
         Archbishop archbishop = Assert.IsType<Archbishop>(bosses[2]);
+        // A damage cut running at its first death ends there; the revived boss hits as before it.
+        int damage = archbishop.currentDamage;
+        archbishop.ReduceDamage(10);
         Kill(archbishop);
         Assert.Empty(Steam.achievements);
         foreach (Boss boss in bosses.Where(b => b != archbishop)) Kill(boss);
         Assert.Equal(new[] { "achievement_01", "achievement_02", "achievement_04", "achievement_05", "achievement_06" }, Steam.achievements);
         s.Wait(3.5f);
-        Assert.Equal((Entity.States.Combat, archbishop.currentMaxHp), (archbishop.state, archbishop.currentHp));
+        Assert.Equal((Entity.States.Combat, archbishop.currentMaxHp, damage), (archbishop.state, archbishop.currentHp, archbishop.currentDamage));
         pm.bossDefeated = false; // set by the others
         Kill(archbishop);
         Assert.True(pm.bossDefeated);
