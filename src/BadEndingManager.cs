@@ -46,13 +46,13 @@ public class BadEndingManager : MonoBehaviour
         mySequence = DOTween.Sequence();
         mySequence.SetDelay(7);
         mySequence.AppendCallback(() => { storyTexts[2].text = storyTextsList[2]; storyTexts[3].text = storyTextsList[3]; });
-        mySequence.Join(storyTexts[2].rectTransform.DOAnchorPosX(0, 5)).Join(storyTexts[2].DOFade(1, 1)).Join(storyTexts[2].DOFade(0, 1).SetDelay(3)).Insert(9, storyTexts[3].rectTransform.DOAnchorPosX(0, 5)).Join(storyTexts[3].DOFade(1, 1)).Join(storyTexts[3].DOFade(0, 1).SetDelay(3));
+        mySequence.Join(storyTexts[2].rectTransform.DOAnchorPosX(0, 5)).Join(storyTexts[2].DOFade(1, 1)).Join(storyTexts[2].DOFade(0, 1).SetDelay(3)).Insert(3, storyTexts[3].rectTransform.DOAnchorPosX(0, 5)).Join(storyTexts[3].DOFade(1, 1)).Join(storyTexts[3].DOFade(0, 1).SetDelay(3));
 
         mySequence = DOTween.Sequence();
         mySequence.SetDelay(13);
         mySequence.AppendCallback(() => { storyTexts[4].text = storyTextsList[4]; storyTexts[5].text = storyTextsList[5]; });
         // Only this last sequence chains to ShowTheEnd.
-        mySequence.Join(storyTexts[4].rectTransform.DOAnchorPosX(0, 5)).Join(storyTexts[4].DOFade(1, 1)).Join(storyTexts[4].DOFade(0, 1).SetDelay(3)).Insert(15, storyTexts[5].rectTransform.DOAnchorPosX(0, 5)).Join(storyTexts[5].DOFade(1, 1)).Join(storyTexts[5].DOFade(0, 1).SetDelay(3)).AppendCallback(() => ShowTheEnd());
+        mySequence.Join(storyTexts[4].rectTransform.DOAnchorPosX(0, 5)).Join(storyTexts[4].DOFade(1, 1)).Join(storyTexts[4].DOFade(0, 1).SetDelay(3)).Insert(3, storyTexts[5].rectTransform.DOAnchorPosX(0, 5)).Join(storyTexts[5].DOFade(1, 1)).Join(storyTexts[5].DOFade(0, 1).SetDelay(3)).AppendCallback(() => ShowTheEnd());
         
     }
 

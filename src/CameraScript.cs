@@ -142,6 +142,7 @@ public class CameraScript : MonoBehaviour
     }
 
     public PostProcessVolume postProcessVolume;
+    Tween chromaticAberrationTween;
 
     /// <summary>
     /// The effect fades over 0.1 seconds. The volume is enabled before fading in and disabled only
@@ -154,14 +155,16 @@ public class CameraScript : MonoBehaviour
             if (enable == true)
             {
                 postProcessVolume.enabled = true;
-                DOVirtual.Float(0f, 1f, 0.1f, value =>
+                chromaticAberrationTween.Kill();
+                chromaticAberrationTween = DOVirtual.Float(0f, 1f, 0.1f, value =>
                 {
                     chromaticAberration.intensity.value = value;
                 });
             }
             else
             {
-                DOVirtual.Float(1f, 0f, 0.1f, value =>
+                chromaticAberrationTween.Kill();
+                chromaticAberrationTween = DOVirtual.Float(1f, 0f, 0.1f, value =>
                 {
                     chromaticAberration.intensity.value = value;
                 }).OnComplete(delegate

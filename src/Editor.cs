@@ -257,8 +257,8 @@ public class Editor : MonoBehaviour
     Tween editorTween;
     public void ShowEditor(bool ease = true)
     {
-        // Only acts when hidden, so repeated calls do not restart the slide-in.
-        if (!gameObject.activeInHierarchy)
+        // Only acts when hidden or sliding out, so repeated calls do not restart the slide-in.
+        if (!gameObject.activeInHierarchy || !editorOpen)
         {
             gameObject.SetActive(true);
             

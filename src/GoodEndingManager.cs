@@ -352,7 +352,7 @@ public class GoodEndingManager : MonoBehaviour
         .Join(storyTexts[2].rectTransform.DOAnchorPosX(0, 5f))
         .Join(storyTexts[2].DOFade(1, 1f))
         .Join(storyTexts[2].DOFade(0, 1f).SetDelay(3f))
-        .Insert(9f, storyTexts[3].rectTransform.DOAnchorPosX(0, 5f))
+        .Insert(3f, storyTexts[3].rectTransform.DOAnchorPosX(0, 5f))
         .Join(storyTexts[3].DOFade(1, 1f))
         .Join(storyTexts[3].DOFade(0, 1f).SetDelay(3f));
 
@@ -366,7 +366,7 @@ public class GoodEndingManager : MonoBehaviour
         .Join(storyTexts[4].rectTransform.DOAnchorPosX(0, 5f))
         .Join(storyTexts[4].DOFade(1, 1f))
         .Join(storyTexts[4].DOFade(0, 1f).SetDelay(3f))
-        .Insert(15f, storyTexts[5].rectTransform.DOAnchorPosX(0, 5f))
+        .Insert(3f, storyTexts[5].rectTransform.DOAnchorPosX(0, 5f))
         .Join(storyTexts[5].DOFade(1, 1f))
         .Join(storyTexts[5].DOFade(0, 1f).SetDelay(3f))
         .AppendCallback(() =>

@@ -116,6 +116,7 @@ public class MagicInfuserInfo : MonoBehaviour
         if (currentMonsterSelected.element == element.elementName)
         {
             currentMonsterSelected.element = Manager.MagicElements.None;
+            element.rectTransform.DOScale(1f, 0.2f).SetEase(Ease.OutQuad);
         }
         else
         {

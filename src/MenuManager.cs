@@ -2,6 +2,7 @@ using DG.Tweening;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using UnityEngine.UI;
@@ -109,12 +110,19 @@ public class MenuManager : MonoBehaviour {
         for (int i = 0; i < saveSlots.Count; i++) {
             string saveDataPath = Application.persistentDataPath + "/SaveData_" + (i + 1) + ".gd";
             if (File.Exists(saveDataPath)) {
-                saveExist = true;
                 //GET DATA
                 BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = File.Open(saveDataPath, FileMode.Open);
-                SaveData saveData = (SaveData)bf.Deserialize(file);
+                using FileStream file = File.Open(saveDataPath, FileMode.Open);
+                SaveData saveData;
+                try {
+                    saveData = (SaveData)bf.Deserialize(file);
+                } catch (SerializationException) {
+                    // An unreadable save (corrupt, or from another version) is skipped: its slot
+                    // shows no data and the scan goes on.
+                    continue;
+                }
                 file.Close();
+                saveExist = true;
                 //SHOW DATA
                 SceneManagerStatic.saveSlotsDays[i] = saveData.statsData.currentDay;
                 saveSlots[i].UpdateSlot(saveData.statsData.currentDay, saveData.statsData.dungeonRank, saveData.statsData.currentEssence, saveData.statsData.currentSouls, saveData.statsData.currentGold, saveData.statsData.currentMagicStones);

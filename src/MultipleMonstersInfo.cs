@@ -27,7 +27,10 @@ public class MultipleMonstersInfo : MonoBehaviour
     public void UpdateInfo()
     {
         if (Manager.instance.multipleSelection.targets.Count == 0)
+        {
             HideInfo();
+            return;
+        }
         else if (Manager.instance.multipleSelection.targets.Count == 1)
             totalMonsters.text = Manager.instance.multipleSelection.targets.Count + " monster selected";
         else

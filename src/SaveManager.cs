@@ -224,7 +224,7 @@ public class SaveManager : MonoBehaviour
 
         SaveData save = CreateSaveGameObject();
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Create(Application.persistentDataPath + "/SaveData_" + (oldest+1) + ".gd");
+        using FileStream file = File.Create(Application.persistentDataPath + "/SaveData_" + (oldest+1) + ".gd");
         bf.Serialize(file, save);
         file.Close();
 
@@ -273,7 +273,7 @@ public class SaveManager : MonoBehaviour
             // The binder must be set before Deserialize so every type named in the file is checked
             // against the allow list.
             bf.Binder = new SaveDataBinder();
-            FileStream file = File.Open(Application.persistentDataPath + "/SaveData_" + SceneManagerStatic.slotToLoad + ".gd", FileMode.Open);
+            using FileStream file = File.Open(Application.persistentDataPath + "/SaveData_" + SceneManagerStatic.slotToLoad + ".gd", FileMode.Open);
             SaveData save = (SaveData)bf.Deserialize(file);
             file.Close();
 

@@ -114,6 +114,7 @@ public class SoundManager : MonoBehaviour
 
     public void PlayMusic(int clipIndex, float pitch = 1, float delay = 0)
     {
+        musicFadeTween.Kill();
         musicSource.volume = SceneManagerStatic.musicVolume;
         musicSource.pitch = pitch;
         musicSource.clip = musicList[clipIndex];
@@ -129,6 +130,7 @@ public class SoundManager : MonoBehaviour
 
     public void StopMusic()
     {
+        musicFadeTween.Kill();
         musicSource.Stop();
     }
 

@@ -29,6 +29,11 @@ public class TravelingMerchant : MonoBehaviour
         info.maxEssenceCount = Random.Range(30 * ((int)Manager.instance.stats.dungeonRank + 1), 50 * ((int)Manager.instance.stats.dungeonRank + 1));
         info.maxSoulsCount = Random.Range(5 * ((int)Manager.instance.stats.dungeonRank + 1), 10 * ((int)Manager.instance.stats.dungeonRank + 1));
         info.maxMagicStonesCount = Random.Range(2 * ((int)Manager.instance.stats.dungeonRank + 1), 3 * ((int)Manager.instance.stats.dungeonRank + 1));
+
+        // The amounts shown, their costs and the total Buy charges start again from zero.
+        info.UpdateEssenceAmount(0);
+        info.UpdateSoulsAmount(0);
+        info.UpdateMagicStonesAmount(0);
     }
 
     void OnMouseDown()

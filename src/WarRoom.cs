@@ -44,13 +44,13 @@ public class WarRoom : Building, IUsable
     }
 
     /// <summary>
-    /// Each call starts a new endless bounce and overwrites mySequence. A second call without a
-    /// Hide leaves the earlier loop running with no reference to kill it.
+    /// Each call kills the earlier endless bounce before starting a new one in mySequence.
     /// </summary>
     public void ShowRewardAvailableIcon()
     {
         rewardAvailableIcon.SetActive(true);
 
+        mySequence.Kill();
         mySequence = DOTween.Sequence();
         // The sequence moves up to 1.1, settles at 1, bounces to 1.03 and settles at 1 again.
         // SetDelay on a sequence delays only its first start, not each loop.

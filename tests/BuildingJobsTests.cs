@@ -359,13 +359,19 @@ public class BuildingJobsTests
         Assert.Equal((10, souls + 2), (m.stats.currentGold, m.stats.currentSouls));
         Assert.Equal("TOTAL: 0", shop.totalText.text);
 
-        s.Run("call TravelingMerchantInfo HideInfo");
+        // A soul chosen but not bought is not charged when the merchant comes back.
+        s.Run("call TravelingMerchantInfo UpdateSoulsAmount 1", "call TravelingMerchantInfo HideInfo");
         Day(s);
         Day(s);
         Assert.True(merchant.gameObject.activeSelf);
         Day(s);
         Assert.False(merchant.gameObject.activeSelf);
         Assert.Equal(1, Count(s, "Traveling Merchant departed"));
+        for (int d = 0; d < 10; d++) Day(s);
+        Assert.True(merchant.gameObject.activeSelf);
+        s.Run("click TravelingMerchant", "call TravelingMerchantInfo Buy");
+        Assert.True(shop.infoHolder.activeSelf);
+        Assert.Equal((10, "TOTAL: 0"), (m.stats.currentGold, shop.totalText.text));
         s.NoExceptions();
     }
 

@@ -95,6 +95,10 @@ public class DungeonEditTests
         Assert.False(M.inEditMode || editor.editorOpen || editor.gameObject.activeSelf);
         Assert.True(editor.tabsHolder.activeSelf && editor.buttons.gameObject.activeSelf);
         Assert.All(M.tiles, t => Assert.True(t.gameObject.layer == 2 && t.border.color.a == 0));
+
+        // Opened again while it still slides out, it stays open.
+        s.Run("call Editor OpenEditor", "call Editor CloseEditor", "wait 0.1", "call Editor OpenEditor", "wait 0.5");
+        Assert.True(editor.editorOpen && editor.gameObject.activeSelf);
         s.NoExceptions();
     }
 
@@ -525,6 +529,17 @@ public class DungeonEditTests
         Assert.Empty(T("r04_c09").monsters);
         Assert.False(M.monstersManager.multipleMonstersPickedUp || M.inEditMode);
         Assert.Equal(3, M.monstersManager.monstersList.Count);
+
+        // A group evolve that none can afford empties the selection and closes its popup.
+        (M.stats.dungeonRank, M.stats.currentMagicStones) = (Manager.Ranks.E, 3);
+        s.Run("call ResearchTree UnlockNode " + M.researchTree.allNodes.FindIndex(n => n.name == "Research_Evolve_hobgoblin"), "wait 1");
+        M.stats.currentEssence = 0;
+        s.Commands.Click(goblins[1].gameObject);
+        s.Commands.Click(goblins[1].gameObject);
+        Assert.Equal(2, selection.targets.Count);
+        s.Run("call MultipleMonstersInfo Evolve", "wait 0.5");
+        Assert.Empty(selection.targets);
+        Assert.False(group.gameObject.activeSelf);
         s.NoExceptions();
     }
 }

@@ -111,15 +111,24 @@ public class EndingTests
         s.Wait(2);
         GoodEndingManager good = s.Get<GoodEndingManager>();
         Assert.Equal("With the perish of the King", good.storyTexts[0].text);
-        s.Wait(13);
+        // Each pair's second line shows three seconds after its first: the fourth by 12 s, the
+        // sixth by 17 s.
+        s.Wait(10);
+        Assert.Equal(1, good.storyTexts[3].color.a);
+        s.Wait(5);
+        Assert.Equal(1, good.storyTexts[5].color.a);
         Assert.False(dialog.gameObject.activeSelf);
-        s.Wait(32);
+        s.Wait(30);
         Assert.Equal("Menu", s.ActiveScene);
 
         s.Load("BadEnding");
         s.Wait(2);
         BadEndingManager bad = s.Get<BadEndingManager>();
         Assert.Equal(new[] { "Bold Kingdom", "Minions defeat" }, bad.storyTexts.Take(2).Select(t => t.text));
+        s.Wait(10);
+        Assert.Equal(1, bad.storyTexts[3].color.a);
+        s.Wait(5);
+        Assert.Equal(1, bad.storyTexts[5].color.a);
         s.Run("call BadEndingManager Finish");
         Assert.Equal("Menu", s.ActiveScene);
         s.NoExceptions();

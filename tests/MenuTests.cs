@@ -28,6 +28,8 @@ public class MenuTests
         using var s = new Scene();
         WriteSave(2, 3);
         WriteSave(4, 7, rank: 3, musicVolume: 0.25f);
+        // A cut-off save is skipped, and the scan goes on past it.
+        File.WriteAllBytes(SavePath(3), File.ReadAllBytes(SavePath(2)).Take(100).ToArray());
         PlayerPrefs.SetInt("Tutorial", 0);
         PlayerPrefs.Save();
         s.Load("Menu");
