@@ -169,7 +169,7 @@ public class Entity : MonoBehaviour, IKillable
     public float distanceToAttack;
     public float distanceToAttackCore;
 
-    DamageNumber damageNumberText;
+    DamageNumber damageNumber;
     public List<Entity> damagedBy;
 
     public Tile currentTile;
@@ -354,11 +354,11 @@ public class Entity : MonoBehaviour, IKillable
                 {
                     damagedBy.Add(enemy);
                 }
-                Adventurer adventurerObj = this as Adventurer;
-                if (adventurerObj != null && adventurerObj.party != null && !adventurerObj.party.monstersInCombat.Contains(monsterEnemy))
+                Adventurer adventurer = this as Adventurer;
+                if (adventurer != null && adventurer.party != null && !adventurer.party.monstersInCombat.Contains(monsterEnemy))
                 {
-                    adventurerObj.party.SetPartyState(Party.States.Combat);
-                    adventurerObj.party.monstersInCombat.Add(monsterEnemy);
+                    adventurer.party.SetPartyState(Party.States.Combat);
+                    adventurer.party.monstersInCombat.Add(monsterEnemy);
                 }
             }
             else
@@ -367,7 +367,7 @@ public class Entity : MonoBehaviour, IKillable
             }
         }
         //Damage number
-        damageNumberText = Instantiate(Manager.instance.damageNumberPrefab, new Vector3(transform.position.x, transform.position.y, transform.position.z + 0.6f), Quaternion.Euler(new Vector3(90, 0, 0)), Manager.instance.canvasCamera.transform);
+        damageNumber = Instantiate(Manager.instance.damageNumberPrefab, new Vector3(transform.position.x, transform.position.y, transform.position.z + 0.6f), Quaternion.Euler(new Vector3(90, 0, 0)), Manager.instance.canvasCamera.transform);
         int damage = 0;
         if (overriddenDamage > 0)
         {
@@ -391,8 +391,8 @@ public class Entity : MonoBehaviour, IKillable
                 // A critical hit multiplies by 1.5 and rounds up, so 9 becomes 14, and it also
                 // enlarges and reddens the floating number.
                 damage = Mathf.CeilToInt(damage * 1.5f);
-                damageNumberText.damageText.fontSize = 30;
-                damageNumberText.damageText.color = Color.red;
+                damageNumber.damageText.fontSize = 30;
+                damageNumber.damageText.color = Color.red;
             }
             // An attacker carrying any element gets +25% against a target with no element. A
             // target with an element takes +25% from the element it is weak against and -25% from
@@ -417,7 +417,7 @@ public class Entity : MonoBehaviour, IKillable
             }          
         }
 
-        damageNumberText.damageText.text = damage.ToString();
+        damageNumber.damageText.text = damage.ToString();
 
         // The clamp keeps hp between 0 and currentMaxHp, so overkill stops at zero.
         currentHp = Mathf.Clamp(currentHp - damage, 0, currentMaxHp);       
@@ -483,25 +483,25 @@ public class Entity : MonoBehaviour, IKillable
 
     void UpdateInfo()
     {
-        Core coreObj = this as Core;
-        if (coreObj != null)
+        Core core = this as Core;
+        if (core != null)
         {
             Manager.instance.coreManager.core.tookDamage = true;
             Manager.instance.coreManager.coreInfo.UpdateHp(true);
         }
         else
         {
-            Monster monsterObj = this as Monster;
-            if (monsterObj != null)
+            Monster monster = this as Monster;
+            if (monster != null)
             {
-                Manager.instance.monstersManager.monsterInfo.UpdateHp(monsterObj);
+                Manager.instance.monstersManager.monsterInfo.UpdateHp(monster);
             }
             else
             {
-                Adventurer adventurerObj = this as Adventurer;
-                if (adventurerObj != null)
+                Adventurer adventurer = this as Adventurer;
+                if (adventurer != null)
                 {
-                    Manager.instance.partyManager.adventurerInfo.UpdateHp(adventurerObj);
+                    Manager.instance.partyManager.adventurerInfo.UpdateHp(adventurer);
                 }
             }
         }
@@ -693,10 +693,10 @@ public class Entity : MonoBehaviour, IKillable
         }
         else
         {
-            float auxValue = (float)buffDamage / 100f;
+            float buffFraction = buffDamage / 100f;
             // The damage buff is a percentage rounded down the same way. For base 12 and buff 25
             // the result is 15.
-            currentDamage = Mathf.FloorToInt(baseDamage + (baseDamage * auxValue));
+            currentDamage = Mathf.FloorToInt(baseDamage + (baseDamage * buffFraction));
         }
     }
 
@@ -710,10 +710,10 @@ public class Entity : MonoBehaviour, IKillable
         }
         else
         {
-            float auxValue = (float)buffHp / 100f;
+            float buffFraction = buffHp / 100f;
             // The buff is a percentage added on top of the base and then floored. For base 100 and
             // buff 15 the result is 115; for base 7 and buff 10 it is 7.
-            currentHp = currentMaxHp = Mathf.FloorToInt(baseMaxHp + (baseMaxHp * auxValue));
+            currentHp = currentMaxHp = Mathf.FloorToInt(baseMaxHp + (baseMaxHp * buffFraction));
         }
 
         if (healthBar != null)
@@ -737,10 +737,10 @@ public class Entity : MonoBehaviour, IKillable
         }
         else
         {
-            float auxValue = (float)buffAttackSpeed / 100f;
+            float buffFraction = buffAttackSpeed / 100f;
             // The attack-speed buff shortens the cooldown by a percentage and never goes below
             // 0.1s. For base 2.0 and buff 20 the cooldown is 1.6.
-            attackCooldown = Mathf.Max(0.1f, baseAttackCooldown - (baseAttackCooldown * auxValue));
+            attackCooldown = Mathf.Max(0.1f, baseAttackCooldown - (baseAttackCooldown * buffFraction));
         }
     }
 
