@@ -121,7 +121,7 @@ public class AStarScript: MonoBehaviour {
             foundLookingFor = true;
 
             // The core is added to the combat list only while it is alive and not already listed.
-            if (Manager.instance.coreManager.core.state != Entity.States.Dead && !partyLeader.party.monstersInCombat.Contains((Monster) Manager.instance.coreManager.core)) {
+            if (Manager.instance.coreManager.core.state != Entity.States.Dead && !partyLeader.party.monstersInCombat.Contains(Manager.instance.coreManager.core)) {
                 partyLeader.party.monstersInCombat.Add(Manager.instance.coreManager.core);
             }
 
@@ -134,7 +134,7 @@ public class AStarScript: MonoBehaviour {
                 bool monstersAlive = false;
 
                 for(int i = 0; i < partyLeader.party.currentTile.monsters.Count; i++) {
-                    Monster monster = (Monster) partyLeader.party.currentTile.monsters[i];
+                    Monster monster = partyLeader.party.currentTile.monsters[i];
 
                     if (monster.state != Entity.States.Dead) {
                         monstersAlive = true;

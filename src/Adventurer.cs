@@ -263,7 +263,7 @@ public class Adventurer : Entity, IKillable
                 {
                     Monster monster = entity as Monster;
 
-                    if(!(entity as Monster).revivedAsUndead)
+                    if(!monster.revivedAsUndead)
                     {
                         // Monsters risen from adventurers do not gain normal experience, but day
                         // experience is still counted for them.

@@ -18,10 +18,10 @@ public class Boss: Adventurer {
             }
         } else {
             // 999 is a starting distance meant to be larger than any real distance.
-            float distToClosestCore = 999;
+            float distToClosestMonster = 999;
 
             for(int i = 0; i < party.monstersInCombat.Count; i++) {
-                Monster monster = (Monster) party.monstersInCombat[i];
+                Monster monster = party.monstersInCombat[i];
 
                 if (monster.state == States.Dead) {
                     // Dead monsters are dropped from the combat list as the loop walks it; the index
@@ -31,8 +31,8 @@ public class Boss: Adventurer {
                 } else {
                     float dist = Vector3.Distance(transform.position, monster.transform.position);
 
-                    if (dist < distToClosestCore) {
-                        distToClosestCore = dist;
+                    if (dist < distToClosestMonster) {
+                        distToClosestMonster = dist;
                         currentTarget = monster;
                     }
                 }
