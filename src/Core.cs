@@ -132,9 +132,9 @@ public class Core : Monster, ISellable, IKillable
             lastAttack = Time.time;
 
             //Look at target
-            Vector2 dif = currentTarget.transform.position - transform.position;
+            Vector2 toTarget = currentTarget.transform.position - transform.position;
             // Only x and y set the aim angle; z is dropped when converted to Vector2.
-            float angleRad = Mathf.Atan2(dif.y, dif.x);
+            float angleRad = Mathf.Atan2(toTarget.y, toTarget.x);
             Quaternion rotation = Quaternion.AngleAxis(angleRad * Mathf.Rad2Deg, Vector3.forward);
 
             //Instantiate projectile
@@ -237,12 +237,12 @@ public class Core : Monster, ISellable, IKillable
         
         // Essence ratio 0 to 1 moves the liquid from -1.34 to -0.10 local y; half full gives
         // -0.72.
-        float pos = (float)Manager.instance.stats.currentEssence / (float)Manager.instance.stats.maxEssence;
+        float essenceRatio = (float)Manager.instance.stats.currentEssence / Manager.instance.stats.maxEssence;
 
         //Extract essence animation
         liquid.speed = 1f;
         // The animator runs only while the tween moves the liquid and stops when it lands.
-        liquid.transform.DOLocalMoveY(-1.34f + 1.24f*pos, 0.3f).SetEase(Ease.OutQuad).OnComplete(() => liquid.speed = 0);
+        liquid.transform.DOLocalMoveY(-1.34f + 1.24f*essenceRatio, 0.3f).SetEase(Ease.OutQuad).OnComplete(() => liquid.speed = 0);
     }
 
     public void UpdateCoreSprite(bool tookDamage)
