@@ -27,18 +27,18 @@ public class Arcanist : Building, IUsable
 
     public void UpdateMaxParticles()
     {
-        int amount;
+        int previousMaxParticles;
 
         // When there are more stones than the current cap, the cap is raised and the missing
         // particles are emitted.
         if (Manager.instance.stats.currentMagicStones > mainModule.maxParticles)
         {
-            amount = mainModule.maxParticles;
+            previousMaxParticles = mainModule.maxParticles;
 
             // The cap is 50, but the emit count below uses the full stone count. For example,
             // going from 10 to 80 stones emits 70 particles while the cap allows 50.
             mainModule.maxParticles = Mathf.Min(50, Manager.instance.stats.currentMagicStones);
-            particle.Emit(Mathf.Abs(amount - Manager.instance.stats.currentMagicStones));
+            particle.Emit(Mathf.Abs(previousMaxParticles - Manager.instance.stats.currentMagicStones));
         }
         else
         {

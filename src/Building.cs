@@ -85,19 +85,19 @@ public class Building : Entity, ISellable
 
         for (int i = 0; i < tile.directions.Length; i++)
         {
-            Tile _tile = tile.directions[i];
+            Tile adjacentTile = tile.directions[i];
 
             // The buffedBy check stops the same building from buffing a tile twice when placed
             // again.
-            if (_tile != null && !_tile.buffedBy.Contains(this))
+            if (adjacentTile != null && !adjacentTile.buffedBy.Contains(this))
             {
-                _tile.buffedBy.Add(this);
-                adjacentTiles.Add(_tile);
+                adjacentTile.buffedBy.Add(this);
+                adjacentTiles.Add(adjacentTile);
 
-                for (int j = 0; j < _tile.monsters.Count; j++)
+                for (int j = 0; j < adjacentTile.monsters.Count; j++)
                 {
                     // Only monsters already on the tile get the buff here.
-                    Monster monster = _tile.monsters[j];
+                    Monster monster = adjacentTile.monsters[j];
 
                     played = true;
 

@@ -254,13 +254,13 @@ public class Tile : MonoBehaviour
     }
 
     /// <summary>
-    /// value true hides the border at once; false fades it out.
+    /// instant true hides the border at once; false fades it out.
     /// </summary>
-    public void HideColorTile(bool value = false)
+    public void HideColorTile(bool instant = false)
     {
         borderTween.Kill();
 
-        if (value)
+        if (instant)
             border.color = new Color(1, 1, 1, 0);
         else
             borderTween = border.DOFade(0, 0.3f);
