@@ -133,10 +133,10 @@ public class Skeleton : Monster, IExperience
 
     public void ChanceToBerserk()
     {
-        var num = UnityEngine.Random.Range(0, 10);
+        var chance = UnityEngine.Random.Range(0, 10);
 
         // One value in ten, a 10% chance.
-        if (num == 5)
+        if (chance == 5)
         {
             StartBerserk(0);
         }

@@ -143,8 +143,8 @@ public class Spider : Monster, IExperience
     private void Immobilize()
     {
         // One value in ten, a 10% chance per hit.
-        var num = UnityEngine.Random.Range(0, 10);
-        if (num == 5)
+        var chance = UnityEngine.Random.Range(0, 10);
+        if (chance == 5)
         {
             if (currentTarget != null)
             {

@@ -140,9 +140,9 @@ public class VampireKing : Monster, IExperience
     private void LifeSteal(Entity target, int damage)
     {
         // One value in ten, a 10% chance per hit.
-        var num = UnityEngine.Random.Range(0, 10);
+        var chance = UnityEngine.Random.Range(0, 10);
 
-        if (num == 5)
+        if (chance == 5)
         {
             // Heals a fifth of the damage, rounded up: 12 damage heals 3, 1 damage heals 1.
             Heal(Mathf.CeilToInt(damage * 0.2f));
