@@ -26,19 +26,19 @@ public class Healer : Adventurer, IExperience
     {
         if (rank < 3)
         {
-            BaseMaxHp += Mathf.CeilToInt((float)(initialHp * rank));
-            BaseDamage += Mathf.CeilToInt((float)(initialDamage * rank) * 0.5f);
+            BaseMaxHp += Mathf.CeilToInt(initialHp * rank);
+            BaseDamage += Mathf.CeilToInt(initialDamage * rank * 0.5f);
            
         }
         else
         {
-            BaseMaxHp += Mathf.CeilToInt((float)(initialHp * rank) * 2f);
-            BaseDamage += Mathf.CeilToInt((float)(initialDamage * rank));
+            BaseMaxHp += Mathf.CeilToInt(initialHp * rank * 2f);
+            BaseDamage += Mathf.CeilToInt(initialDamage * rank);
         }
 
         // Heal amount grows by 10 times the rank index with every rank applied. For example, a
         // rank 2 spawn gets 4 + 0 + 10 + 20 = 34.
-        healAmount += (int)rank * 10;
+        healAmount += rank * 10;
     }
 
     public void GainExperience(int amount)
@@ -59,7 +59,7 @@ public class Healer : Adventurer, IExperience
     }
     private void RankUp()
     {
-        rank = (Manager.Ranks)((int)rank + 1);
+        rank = rank + 1;
         SetAttributes((int)rank);
         GetExperienceNeeded();
     }

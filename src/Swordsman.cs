@@ -27,13 +27,13 @@ public class Swordsman : Adventurer, IExperience
     {
         if (rank < 3)
         {
-            BaseMaxHp += Mathf.CeilToInt((float)(initialHp * rank));
-            BaseDamage += Mathf.CeilToInt((float)(initialDamage * rank) * 0.5f);
+            BaseMaxHp += Mathf.CeilToInt(initialHp * rank);
+            BaseDamage += Mathf.CeilToInt(initialDamage * rank * 0.5f);
         }
         else
         {
-            BaseMaxHp += Mathf.CeilToInt((float)(initialHp * rank) * 2f);
-            BaseDamage += Mathf.CeilToInt((float)(initialDamage * rank));
+            BaseMaxHp += Mathf.CeilToInt(initialHp * rank * 2f);
+            BaseDamage += Mathf.CeilToInt(initialDamage * rank);
         }
     }
 
@@ -55,7 +55,7 @@ public class Swordsman : Adventurer, IExperience
     }
     private void RankUp()
     {
-        rank = (Manager.Ranks)((int)rank + 1);
+        rank = rank + 1;
         SetAttributes((int)rank);
         GetExperienceNeeded();
     }

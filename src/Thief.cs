@@ -59,7 +59,7 @@ public class Thief : Adventurer, IExperience, IKillable {
 
     void RankUp() {
         // The rank is raised before SetAttributes so the bonus uses the new rank's value.
-        rank = (Manager.Ranks) ((int) rank + 1);
+        rank = rank + 1;
         SetAttributes((int) rank);
         GetExperienceNeeded();
     }
