@@ -33,7 +33,7 @@ public class OgreGeneral : Monster, IExperience
         if (this.experience >= this.experienceNeeded)
             RankUp();
 
-        (Manager.instance.monstersManager.monsterInfo as MonsterInfo).UpdateInfo(this, false, true);
+        Manager.instance.monstersManager.monsterInfo.UpdateInfo(this, false, true);
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ public class QueenArachne : Monster, IExperience
         if (this.experience >= this.experienceNeeded)
             RankUp();
 
-        (Manager.instance.monstersManager.monsterInfo as MonsterInfo).UpdateInfo(this, false, true);
+        Manager.instance.monstersManager.monsterInfo.UpdateInfo(this, false, true);
     }
 
     /// <summary>
