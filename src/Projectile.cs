@@ -43,9 +43,7 @@ public class Projectile : MonoBehaviour
 		transform.rotation = Quaternion.Euler(new Vector3(90, quat.eulerAngles.y, rotate ? quat.eulerAngles.z : 0));
 
 		var directionVector = Quaternion.AngleAxis(offset, Vector3.forward) * transform.right;
-		var tempVector = directionVector;
-		tempVector.y = 0;
-		directionVector = tempVector;
+		directionVector.y = 0;
 
 		// Fire
 		rgbd.AddForce(directionVector.normalized * speed, ForceMode.Impulse);
