@@ -51,10 +51,10 @@ public class ArcherArrowLastBattle : Projectile
         this.target = target;
         var direction = target.transform.position - transform.position;
         float angle = Mathf.Atan2(direction.z, direction.x) * Mathf.Rad2Deg;
-        Quaternion q = Quaternion.AngleAxis(angle, Vector3.forward);
+        Quaternion quat = Quaternion.AngleAxis(angle, Vector3.forward);
         // The X tilt of 90 lays the sprite flat on the ground plane, while the angle from the XZ
         // direction sets its heading.
-        transform.rotation = Quaternion.Euler(new Vector3(90, q.eulerAngles.y, q.eulerAngles.z));
+        transform.rotation = Quaternion.Euler(new Vector3(90, quat.eulerAngles.y, quat.eulerAngles.z));
         rgbd.AddForce(direction.normalized * speed, ForceMode.Impulse);
         Manager.instance.projectiles.Add(gameObject);
     }

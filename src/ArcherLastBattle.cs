@@ -67,8 +67,8 @@ public class ArcherLastBattle : Adventurer, IExperience
             // opposite the sprite's facing.
             attackTween = DOVirtual.DelayedCall(0.5f, () =>
             {
-                var s = spriteRenderer.flipX ? -1 : 1;
-                var arrow = Instantiate(arrowPrefab, new Vector3(transform.position.x - s * 0.3f, transform.position.y, transform.position.z + 0.05f), transform.rotation);
+                var side = spriteRenderer.flipX ? -1 : 1;
+                var arrow = Instantiate(arrowPrefab, new Vector3(transform.position.x - side * 0.3f, transform.position.y, transform.position.z + 0.05f), transform.rotation);
                 arrow.Fire(this, currentTarget);
             });
         }
