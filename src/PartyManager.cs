@@ -40,9 +40,9 @@ public class PartyManager : MonoBehaviour
 
         if (partyIndex == 0)
         {
-            var newPartyIndexes = Manager.instance.currentDay / daysToAddNewParty;
+            var extraPartiesCount = Manager.instance.currentDay / daysToAddNewParty;
 
-            for (int i = 0; i < newPartyIndexes; i++)
+            for (int i = 0; i < extraPartiesCount; i++)
             {
                 PrepareNextParty(i + 1);
             }
@@ -224,12 +224,12 @@ public class PartyManager : MonoBehaviour
 
             for (int j = 0; j < party.membersCount; j++)
             {
-                var k = party.membersIndexes[j];
+                var adventurerIndex = party.membersIndexes[j];
 
-                var entityInstance = Instantiate(adventurersPrefabs[k], new Vector3(party.entrance.startSpawn.position.x, 0f, party.entrance.startSpawn.position.z + Random.Range(-0.2f, 0.2f)), Quaternion.Euler(new Vector3(90f, 0f, 0f)), transform);
+                var entityInstance = Instantiate(adventurersPrefabs[adventurerIndex], new Vector3(party.entrance.startSpawn.position.x, 0f, party.entrance.startSpawn.position.z + Random.Range(-0.2f, 0.2f)), Quaternion.Euler(new Vector3(90f, 0f, 0f)), transform);
 
                 entityInstance.party = party;
-                entityInstance.id = k;
+                entityInstance.id = adventurerIndex;
                 entityInstance.MagicElement = (Manager.MagicElements)party.membersMagic[j];
 
                 // The first member of each party becomes leader.

@@ -284,16 +284,16 @@ public class SkillsManager : MonoBehaviour
             case Skills.RaiseTheDead:
                 if (skillSelection.monstersHit.Count > 0)
                 {
-                    bool contains = false;
+                    bool containsDead = false;
                     for (int i = 0; i < skillSelection.monstersHit.Count; i++)
                     {
                         if (skillSelection.monstersHit[i].state == Entity.States.Dead)
                         {
-                            contains = true;
+                            containsDead = true;
                             break;
                         }
                     }
-                    if (contains)
+                    if (containsDead)
                     {
                         ActivateRaiseTheDead();
                         return true;

@@ -44,9 +44,9 @@ public class TrapsManager : MonoBehaviour
     {
         for (int i = 0; i < trapsPrefabs.Count; i++)
         {
-            var stats = trapsPrefabs[i];
-            stats.BaseDamage = stats.initialDamage;
-            stats.chanceToActivate = stats.initChanceToActivate;
+            var trap = trapsPrefabs[i];
+            trap.BaseDamage = trap.initialDamage;
+            trap.chanceToActivate = trap.initChanceToActivate;
         }
     }
 
