@@ -464,8 +464,7 @@ public class SaveManager : MonoBehaviour
         {
             MonsterData monsterData = save.monstersData[i];
             Monster monster = Manager.instance.monstersManager.CreateMonster(monsterData.monsterID);
-            Tile t = GetTile(monsterData.indexRow, monsterData.indexCol);
-            monster.currentTile = t;            
+            monster.currentTile = GetTile(monsterData.indexRow, monsterData.indexCol);
             monster.transform.position = new Vector3(monsterData.position.x, monsterData.position.y, monsterData.position.z);
             // Saved experience is replayed through GainExperience from a fresh monster, so levels
             // come from the same rules as in play.
