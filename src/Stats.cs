@@ -455,18 +455,18 @@ public class Stats : MonoBehaviour
     /// </summary>
     public void LoadDungeonRankUp()
     {
-        if ((int)dungeonRank >= 1)
+        if (dungeonRank >= Manager.Ranks.E)
         {
             Manager.instance.monstersManager.UnlockMonster("spiderling");
-            if ((int)dungeonRank >= 2)
+            if (dungeonRank >= Manager.Ranks.D)
             {
                 Manager.instance.monstersManager.UnlockMonster("smalllizard");
                 Manager.instance.buildingsManager.UnlockBuilding("blacksmith");
-                if ((int)dungeonRank >= 3)
+                if (dungeonRank >= Manager.Ranks.C)
                 {
                     Manager.instance.monstersManager.UnlockMonster("undead");
                     Manager.instance.buildingsManager.UnlockBuilding("transmutator");
-                    if ((int)dungeonRank >= 4)
+                    if (dungeonRank >= Manager.Ranks.B)
                     {
                         Manager.instance.monstersManager.UnlockMonster("vampire");
                     }
