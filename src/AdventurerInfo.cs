@@ -40,12 +40,12 @@ public class AdventurerInfo : MonoBehaviour
             hp.text = info.currentHp.ToString();
 
             
-            hpFill.fillAmount = (float)info.currentHp / (float)info.currentMaxHp;
+            hpFill.fillAmount = (float)info.currentHp / info.currentMaxHp;
             // DPS is damage per cooldown; for example, 10 damage at a 2 s cooldown shows 5.
             dps.text = "DPS: " + ((float)info.currentDamage / info.attackCooldown).ToString("0.##");
             damage.text = "Damage: " + ((float)info.currentDamage).ToString("0.##");
             attackSpeed.text = "Attack speed: " + info.attackCooldown.ToString("0.##") + " sec";
-            experience.fillAmount = (float)info.experience / (float)info.experienceNeeded;
+            experience.fillAmount = (float)info.experience / info.experienceNeeded;
             rank.text = info.rank.ToString();
 
             if (info.MagicElement != Manager.MagicElements.None)
@@ -75,7 +75,7 @@ public class AdventurerInfo : MonoBehaviour
         {
             hp.text = currentAdventurer.currentHp.ToString();
 
-            hpFill.DOFillAmount((float)currentAdventurer.currentHp / (float)currentAdventurer.currentMaxHp, 0.3f).SetEase(Ease.OutQuad);
+            hpFill.DOFillAmount((float)currentAdventurer.currentHp / currentAdventurer.currentMaxHp, 0.3f).SetEase(Ease.OutQuad);
 
             if (currentAdventurer.currentHp <= 0)
             {

@@ -25,7 +25,7 @@ public class CoreInfo : MonoBehaviour
         {
             hp.text = core.currentHp.ToString();
             // Integer hp is cast to float so the fill is a fraction, 150 of 300 giving 0.5.
-            hpFill.fillAmount = (float)core.currentHp / (float)core.currentMaxHp;
+            hpFill.fillAmount = (float)core.currentHp / core.currentMaxHp;
 
             // DPS is damage divided by cooldown: 20 damage every 2 sec shows 10.
             dps.text = "DPS: " + (core.currentDamage / core.attackCooldown).ToString("0.##");
@@ -46,7 +46,7 @@ public class CoreInfo : MonoBehaviour
     public void UpdateHp(bool tookDamage)
     {
         hp.text = core.currentHp.ToString();
-        hpFill.DOFillAmount((float)core.currentHp / (float)core.currentMaxHp, 0.3f).SetEase(Ease.OutQuad);
+        hpFill.DOFillAmount((float)core.currentHp / core.currentMaxHp, 0.3f).SetEase(Ease.OutQuad);
 
         core.UpdateCoreSprite(tookDamage);
 

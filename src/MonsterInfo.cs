@@ -42,7 +42,7 @@ public class MonsterInfo : MonoBehaviour
             monsterName.text = info.typeName;
             monsterIcon.sprite = Manager.instance.monstersManager.monstersIcons[info.id];
             hp.text = info.currentHp.ToString();
-            hpFill.fillAmount = (float)info.currentHp / (float)info.currentMaxHp;
+            hpFill.fillAmount = (float)info.currentHp / info.currentMaxHp;
             dps.text = "DPS: " + (info.currentDamage / info.attackCooldown).ToString("0.##");
             damage.text = "Damage: " + info.currentDamage.ToString("0.##");
             attackSpeed.text = "Attack speed: " + info.attackCooldown.ToString("0.##") + " sec";
@@ -53,7 +53,7 @@ public class MonsterInfo : MonoBehaviour
                 info.GetExperienceNeeded();
             }
 
-            experience.fillAmount = (float)info.experience / (float)info.experienceNeeded;
+            experience.fillAmount = (float)info.experience / info.experienceNeeded;
             rank.text = info.rank.ToString();
 
             // Element 0 shows no icon; other elements index the sprite array one lower, so element
@@ -96,7 +96,7 @@ public class MonsterInfo : MonoBehaviour
         if (currentMonster == monster)
         {
             hp.text = monster.currentHp.ToString();
-            hpFill.DOFillAmount((float)monster.currentHp / (float)monster.currentMaxHp, 0.3f).SetEase(Ease.OutQuad);
+            hpFill.DOFillAmount((float)monster.currentHp / monster.currentMaxHp, 0.3f).SetEase(Ease.OutQuad);
 
             // At zero hp the panel closes.
             if (monster.currentHp <= 0)

@@ -37,7 +37,7 @@ public class TrapInfo : MonoBehaviour
                 info.GetExperienceNeeded();
             }
 
-            experience.fillAmount = (float)info.experience / (float)info.experienceNeeded;
+            experience.fillAmount = (float)info.experience / info.experienceNeeded;
             rank.text = info.rank.ToString();
 
             // Pick-up and sell buttons are offered only while the day has not started.
