@@ -14,10 +14,10 @@ public class HealthBar : MonoBehaviour
         {
             // Ratio of current to max hp, e.g. 30 of 120 gives a bar scaled to 0.25; full health
             // hides the bar.
-            float temp = ((float)target.currentHp/(float)target.currentMaxHp);
-            healthBar.localScale = new Vector3(temp, 1, 1);  
+            float hpRatio = ((float)target.currentHp/target.currentMaxHp);
+            healthBar.localScale = new Vector3(hpRatio, 1, 1);  
 
-            gameObject.SetActive(temp < 1);
+            gameObject.SetActive(hpRatio < 1);
         }
     }
 
