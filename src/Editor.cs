@@ -95,12 +95,12 @@ public class Editor : MonoBehaviour
     }
 
     /// <summary>
-    /// num is cast straight to EditChoices, so it follows the enum order: 0 is None, 1 Path, 8
+    /// choice is cast straight to EditChoices, so it follows the enum order: 0 is None, 1 Path, 8
     /// Expansion.
     /// </summary>
-    public void ChangeEditChoice(int num)
+    public void ChangeEditChoice(int choice)
     {
-        editChoice = (EditChoices)num;
+        editChoice = (EditChoices)choice;
 
         switch (editChoice)
         {
@@ -176,13 +176,13 @@ public class Editor : MonoBehaviour
         backToTabs.gameObject.SetActive(false);
     }
 
-    public void ChooseTab(int num)
+    public void ChooseTab(int tab)
     {
-        currentTab = num;
+        currentTab = tab;
         
         for (int i = 0; i < tabsContent.Count; i++)
         {
-            if (i == num)
+            if (i == tab)
                 tabsContent[i].SetActive(true);
             else
                 tabsContent[i].SetActive(false);
@@ -191,24 +191,24 @@ public class Editor : MonoBehaviour
         HideSideButtons();
         tabsHolder.SetActive(false);
 
-        // num2 counts visible items; tab 1 holds its items two levels deeper, under the first
+        // Counts visible items; tab 1 holds its items two levels deeper, under the first
         // child of the first child.
-        int num2 = 0;
+        int visibleItems = 0;
 
-        if (num == 1)
+        if (tab == 1)
             for (int i = 0; i < tabsContent[currentTab].transform.GetChild(0).GetChild(0).childCount; i++)
             {
-                if (tabsContent[currentTab].transform.GetChild(0).GetChild(0).GetChild(i).gameObject.activeInHierarchy) num2++;
+                if (tabsContent[currentTab].transform.GetChild(0).GetChild(0).GetChild(i).gameObject.activeInHierarchy) visibleItems++;
             }
         else
             for (int i = 0; i < tabsContent[currentTab].transform.childCount; i++)
             {
-                if (tabsContent[currentTab].transform.GetChild(i).gameObject.activeInHierarchy) num2++;
+                if (tabsContent[currentTab].transform.GetChild(i).gameObject.activeInHierarchy) visibleItems++;
             }
         // Width is 35 for the first item plus 24 per extra item, times 6: three items give
         // (35+48)*6 = 498. It is clamped to 90% of screen width, and the background gets a sixth
         // of that value.
-        float newSize = 35+(24*(num2-1));
+        float newSize = 35+(24*(visibleItems-1));
         newSize *= 6;
 
         monstersTab.sizeDelta = new Vector2(Mathf.Clamp(newSize, 0, Screen.width-(Screen.width*0.1f)), monstersTab.sizeDelta.y);
@@ -216,7 +216,7 @@ public class Editor : MonoBehaviour
         editorBg.DOSizeDelta(new Vector2(Mathf.Clamp(newSize, 0, Screen.width-(Screen.width*0.1f))/6, editorBg.sizeDelta.y), 0.3f).SetEase(Ease.OutBack);
         
         // Each tab index marks its tutorial steps; tab 3 covers three separate steps.
-        switch (num)
+        switch (tab)
         {
             case (0) : Manager.instance.tutorialManager.CompleteTaskObjetive(TutorialManager.Tasks.DungeonCore, 0); break;
 
