@@ -26,12 +26,12 @@ public class Console : MonoBehaviour
         {
             for (int i = 0; i < informations.Count; i++)
             {
-                ConsoleInformation newInformation = informations[i];
+                ConsoleInformation oldInformation = informations[i];
 
-                if (!newInformation.essencial)
+                if (!oldInformation.essencial)
                 {
                     informations.RemoveAt(i);
-                    Destroy(newInformation.gameObject);
+                    Destroy(oldInformation.gameObject);
                     break;
                 }
             }

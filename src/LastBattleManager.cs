@@ -165,23 +165,23 @@ public class LastBattleManager : MonoBehaviour
     private Adventurer GetClosestAdventurer()
     {
         float minDistance = Mathf.Infinity;
-        Adventurer c = null;
+        Adventurer closest = null;
         for (int i = 0; i < Manager.instance.partyManager.allAdventurersAlive.Count; i++)
         {
-            var t = Manager.instance.partyManager.allAdventurersAlive[i];
-            if (!t.invisible)
+            var adventurer = Manager.instance.partyManager.allAdventurersAlive[i];
+            if (!adventurer.invisible)
             {
                 // Distance is measured from the manager's own position, not from any monster, so
                 // all monsters share one target.
-                var distance = Vector3.Distance(transform.position, t.transform.position);
+                var distance = Vector3.Distance(transform.position, adventurer.transform.position);
                 if (distance < minDistance)
                 {
                     minDistance = distance;
-                    c = t;
+                    closest = adventurer;
                 }
             }
         }
-        return c;
+        return closest;
     }
 
     public void GoToEnding(string type)
