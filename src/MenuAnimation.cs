@@ -66,13 +66,13 @@ public class MenuAnimation : MonoBehaviour
         {
             // Mouse distance from screen centre scaled by 0.01 and clamped to ±20, e.g. 1000 px
             // right gives 10.
-            var rotateZ = Mathf.Clamp((Input.mousePosition.x - Screen.width * 0.5f) * 0.01f, -20, 20);
+            var mouseOffset = Mathf.Clamp((Input.mousePosition.x - Screen.width * 0.5f) * 0.01f, -20, 20);
             // Tweens restart every frame while interactive; the 0.2 s ease makes the parallax
             // trail the mouse smoothly.
-            hero.rectTransform.DOAnchorPosX(halfScreenWidth - rotateZ + offsetX, 0.2f).SetEase(Ease.OutQuad);
+            hero.rectTransform.DOAnchorPosX(halfScreenWidth - mouseOffset + offsetX, 0.2f).SetEase(Ease.OutQuad);
             // Sky moves 0.6 and background 0.2 of the hero's offset, giving depth by layer.
-            sky.DOAnchorPosX(-rotateZ * 0.6f, 0.2f).SetEase(Ease.OutQuad);
-            bg.DOAnchorPosX(-rotateZ * 0.2f, 0.2f).SetEase(Ease.OutQuad);
+            sky.DOAnchorPosX(-mouseOffset * 0.6f, 0.2f).SetEase(Ease.OutQuad);
+            bg.DOAnchorPosX(-mouseOffset * 0.2f, 0.2f).SetEase(Ease.OutQuad);
         }
     }
 }

@@ -69,7 +69,7 @@ public class MonstersScrollSnap : MonoBehaviour
         }
     }
 
-    public void StartScroll(Vector2 a)
+    public void StartScroll(Vector2 position)
     {
         scrolling = true;
         magicInfuserInfo.UpdateName(Mathf.RoundToInt(currentMonsterIndex), false);
