@@ -1,6 +1,6 @@
-// Jobs 16 (traps), 19 (research tree, and evolving a monster), 20 (transmutator), 21 (magic
-// infuser), 22 (raids), 23 (traveling merchant) and 24 (crow nest) through the Game scene's builder
-// and the host's commands; then the rules they rest on.
+// Traps, the research tree (and evolving a monster), the transmutator, the magic infuser, raids,
+// the traveling merchant and the crow nest through the Game scene's builder and the host's
+// commands; then the rules they rest on.
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,7 +1,7 @@
-// Jobs 25-33 and 36: the day cycle through the Game scene's builder and the host's commands (start,
-// combat, deaths and rewards, thief, skills, end of day, boss, game over, save and load,
-// achievements); then the rules they rest on: damage rolls, status effects, rewards and rank-ups,
-// undead rising, threat and rank, and the mends of issue 9.
+// The day cycle through the Game scene's builder and the host's commands (start, combat, deaths
+// and rewards, thief, skills, end of day, boss, game over, save and load, achievements); then the
+// rules they rest on: damage rolls, status effects, rewards and rank-ups, undead rising, a killed
+// thief's gold, boss achievements, threat and rank, the later entrances, and what a load keeps.
 #pragma warning disable SYSLIB0011
 using System;
 using System.Collections.Generic;
@@ -68,7 +68,7 @@ public class DayTests
 
     static string SavePath(int slot) => Application.persistentDataPath + "/SaveData_" + slot + ".gd";
 
-    // ---- the jobs ----
+    // ---- through the scene and the commands ----
 
     [Fact]
     public void StartRefusesAnInvalidDungeonThenThePartyWalksThePathAtTheChosenSpeed()

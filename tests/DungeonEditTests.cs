@@ -1,4 +1,4 @@
-// Jobs 9-15, 17, 18: editor, paths, validation, core, chest, monsters, buildings and expansions,
+// The editor, paths, validation, core, chest, monsters, buildings and expansions,
 // through the Game scene's builder and the host's commands; then the rules they rest on: each
 // manager's placement checks, path validation, path pieces, links and erasing, tiles across a save.
 using System.Linq;
@@ -78,7 +78,7 @@ public class DungeonEditTests
         return s.Output.ToString().Substring(from);
     }
 
-    // ---- the jobs ----
+    // ---- through the scene and the commands ----
 
     [Fact]
     public void EditorOpensTabsAndChoicesAndClosesHidingTiles()

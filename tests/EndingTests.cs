@@ -1,4 +1,4 @@
-// Jobs 34 (the last battle) and 35 (the endings), through the host's scene builders.
+// The last battle and the endings, through the host's scene builders.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -42,9 +42,9 @@ public class EndingTests
         }
     }
 
-    // Job 34: the monsters break the outside wall into the city, beat its defenders, break the
-    // city wall into the castle yard, beat its defenders: the good ending, without the objects
-    // kept for the battle.
+    // The monsters break the outside wall into the city, beat its defenders, break the city wall
+    // into the castle yard, beat its defenders: the good ending, without the objects kept for the
+    // battle.
     [Fact]
     public void LastBattleWonLeadsToTheGoodEnding()
     {
@@ -73,7 +73,7 @@ public class EndingTests
         s.NoExceptions();
     }
 
-    // Job 34: the two weak monsters fall at the outside wall, whose archers then shoot the dungeon
+    // The two weak monsters fall at the outside wall, whose archers then shoot the dungeon
     // master down: the bad ending, without the objects kept for the battle, then Menu.
     [Fact]
     public void LastBattleLostLeadsToTheBadEnding()
@@ -90,7 +90,7 @@ public class EndingTests
         s.NoExceptions();
     }
 
-    // Job 35: the good ending's dialog advances on clicks, StartStory skips to the story (later
+    // The good ending's dialog advances on clicks, StartStory skips to the story (later
     // clicks bring no dialog back), and the story's end loads Menu; the bad ending plays by itself,
     // its lines by phrase name, and Finish loads Menu.
     [Fact]

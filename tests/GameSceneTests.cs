@@ -1,5 +1,5 @@
-// The Game scene through its builder: a new game starts and idles, the tutorial's tasks (job 7),
-// console messages (job 37), camera pan and zoom (job 38).
+// The Game scene through its builder: a new game starts and idles, the tutorial's tasks, console
+// messages, camera pan and zoom.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 1-8: the menu, new game, loading screen, intro, continue/load, options, tutorial toggle and
+// The menu, new game, loading screen, intro, continue/load, options, tutorial toggle and
 // quit, driven through the host's scene builders and commands.
 #pragma warning disable SYSLIB0011
 using System.IO;
