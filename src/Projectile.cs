@@ -112,7 +112,7 @@ public class Projectile : MonoBehaviour
 
 				if (monster != null)
 				{
-					// Check if monster already reachef its limit of arrows
+					// Check if monster already reached its limit of arrows
 					// If it did, destroy first arrow that he had
 					if (monster.stuckProjectiles.Count >= 5)
 					{
@@ -145,7 +145,7 @@ public class Projectile : MonoBehaviour
 			// Remove it from the most recent projectiles list
 			Manager.instance.projectiles.Remove(gameObject);
 
-			// Destroy objec
+			// Destroy object
 			Destroy(gameObject);
 		}
 	}
